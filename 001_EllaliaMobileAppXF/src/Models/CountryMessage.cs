@@ -1,0 +1,18 @@
+using MvvmCross.Plugin.Messenger;
+
+namespace Ellalia.Mobile.AppXF.Models
+{
+    /// <summary>
+    /// Carries the country the user picked.
+    /// </summary>
+    public class CountryMessage : MvxMessage
+    {
+        public CountryMessage(object sender, VELLELORCountry velleLorCountry) : base(sender)
+        {
+            SelectedCountry = velleLorCountry;
+        }
+
+        public VELLELORCountry SelectedCountry { get; private set; }
+    }
+
+}

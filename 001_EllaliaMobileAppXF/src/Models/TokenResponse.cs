@@ -1,0 +1,4 @@
+namespace Ellalia.Mobile.AppXF.Models
+{
+
+}

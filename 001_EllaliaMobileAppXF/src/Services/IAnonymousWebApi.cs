@@ -1,0 +1,16 @@
+using System.Net.Http;
+using System.Threading.Tasks;
+using Refit;
+
+namespace Ellalia.Mobile.AppXF.Services
+{
+    /// <summary>
+    /// Refit applies this header to every request in this interface.
+    /// </summary>
+    [Headers(BaseRoutes.AnonyomusBaseRoute)]
+    public interface IAnonymousWebApi
+    {
+        [Get("/GetMinimumVersion")]
+        Task<HttpResponseMessage> GetMinimumVersion();
+    }
+}

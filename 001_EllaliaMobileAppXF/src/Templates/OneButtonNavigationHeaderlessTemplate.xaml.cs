@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Ellalia.Mobile.AppXF.Templates
+{
+    public partial class OneButtonNavigationHeaderlessTemplate : ContentView
+    {
+        #region -- Constructor --
+
+        public OneButtonNavigationHeaderlessTemplate()
+        {
+            // Builds the layout from the paired XAML; named elements stay null until this returns.
+            InitializeComponent();
+        }
+
+        #endregion
+    }
+}

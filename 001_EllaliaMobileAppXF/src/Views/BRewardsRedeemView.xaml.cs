@@ -1,0 +1,15 @@
+namespace Ellalia.Mobile.AppXF.Views
+{
+    public partial class BRewardsRedeemView : BaseContentView
+
+    {
+        /// <summary>
+        /// The base constructor has already loaded BaseContentView's XAML before this one loads its
+        /// own.
+        /// </summary>
+        public BRewardsRedeemView()
+        {
+            InitializeComponent();
+        }
+    }
+}

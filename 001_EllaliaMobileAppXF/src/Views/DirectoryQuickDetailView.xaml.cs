@@ -1,0 +1,16 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Ellalia.Mobile.AppXF.Views
+{
+    public partial class DirectoryQuickDetailView : BaseContentView
+    {
+        /// <summary>
+        /// InitializeComponent loads the XAML layout; this class adds no logic.
+        /// </summary>
+        public DirectoryQuickDetailView()
+        {
+            InitializeComponent();
+        }
+    }
+}

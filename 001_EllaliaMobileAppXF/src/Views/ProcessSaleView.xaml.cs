@@ -1,0 +1,18 @@
+using ZXing.Net.Mobile.Forms;
+
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Ellalia.Mobile.AppXF.Views
+{
+    public partial class ProcessSaleView : BaseContentView
+    {
+        /// <summary>
+        /// InitializeComponent loads the XAML layout; this class adds no logic.
+        /// </summary>
+        public ProcessSaleView()
+        {
+            InitializeComponent();
+        }
+    }
+}
