@@ -28,7 +28,7 @@ namespace Ellalia.Mobile.AppXF.Helpers
 
         public static void RaiseFindOnMap(double latitude, double longitude, string addresss)
         {
-            var location = new Location(latitude, longitude);
+            var location = new Xamarin.Essentials.Location(latitude, longitude);
             var options = new MapLaunchOptions { Name = addresss };
 
             Map.OpenAsync(location, options);

@@ -1,5 +1,4 @@
 using Ellalia.Mobile.AppXF.Behaviors;
-using Ellalia.Mobile.AppXF.Services.Interface;
 using ZXing;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,4 @@
 using MvvmCross;
-using Ellalia.Mobile.AppXF.APIImplimentations;
 using Ellalia.Mobile.AppXF.Enums;
 using Ellalia.Mobile.AppXF.Models;
 using System.Collections.Generic;

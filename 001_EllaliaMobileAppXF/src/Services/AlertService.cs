@@ -78,14 +78,14 @@ namespace Ellalia.Mobile.AppXF.Services
         public void Toast(string text, int? toastLengthSeconds = null)
         {
             if (!toastLengthSeconds.HasValue)
-                toastLengthSeconds = 3000;
+                toastLengthSeconds = 3;
 
             DeviceLocale.InitAiFormsDialog();
 
             AiForms.Dialogs.Toast.Instance.Show<CustomToast>(new
             {
                 Text = text,
-                Length = toastLengthSeconds,
+                Length = toastLengthSeconds * 1000,
             });
         }
 

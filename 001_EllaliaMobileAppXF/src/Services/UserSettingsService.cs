@@ -2,6 +2,7 @@ namespace Ellalia.Mobile.AppXF.Services
 {
     using System;
     using System.Diagnostics;
+    using System.Linq;
     using Ellalia.Mobile.AppXF.Enums;
     using Ellalia.Mobile.AppXF.Helpers;
     using Ellalia.Mobile.AppXF.Models;
@@ -42,10 +43,9 @@ namespace Ellalia.Mobile.AppXF.Services
                 {
                     if (UserId != 0 && SettingExists(SettingsTypeEnum.AppLanguage))
                     {
-                        var intVal = 0;
-                        // An unparsable value leaves intVal at 0.
-                        int.TryParse(GetSetting(SettingsTypeEnum.AppLanguage).Value, out intVal);
-                        var lang = LanguageService.GetLanguageDB(intVal);
+                        // The setting holds the language code, as the settings screen saves it.
+                        var code = GetSetting(SettingsTypeEnum.AppLanguage).Value;
+                        var lang = LanguageService.GetLanguagesDB().First(l => l.Code == code);
                         return new Language(lang.Id, lang.Code, lang.Name);
                     }
 

@@ -10,7 +10,6 @@ using Ellalia.Mobile.AppXF.Constants;
 using Ellalia.Mobile.AppXF.Enums;
 using Ellalia.Mobile.AppXF.Extensions;
 using Ellalia.Mobile.AppXF.Helpers;
-using Ellalia.Mobile.AppXF.Interfaces;
 using Ellalia.Mobile.AppXF.Models;
 using MvvmCross;
 using MvvmCross.Plugin.Messenger;
@@ -665,7 +664,7 @@ namespace Ellalia.Mobile.AppXF.Services
         {
             // Builds a one-off client rather than the cached one so this call can carry its own
             // Accept-Language.
-            var invoiceApi = RestService.For<IWebApi>(GetHttpClient(UrlConstants.MyBcBaseUrl, languageCode));
+            var invoiceApi = RestService.For<IWebApi>(GetHttpClient(UrlConstants.MyBcBaseUrl, languageCode), new RefitSettings(new NewtonsoftJsonContentSerializer()));
             return await GetResponseAsync<List<InvoiceSeries>>(invoiceApi.GetInvoiceSeries(numberOfMonths));
 		}
 
@@ -794,7 +793,7 @@ namespace Ellalia.Mobile.AppXF.Services
         {
 			if (_authLoginApi == null)
 			{
-				_authLoginApi = RestService.For<IAuthLoginApi>(GetHttpClient($"https://{UrlConstants.Auth0Domain}", true, false));
+				_authLoginApi = RestService.For<IAuthLoginApi>(GetHttpClient($"https://{UrlConstants.Auth0Domain}", true, false), new RefitSettings(new NewtonsoftJsonContentSerializer()));
 			}
 
 			return _authLoginApi;
@@ -804,7 +803,7 @@ namespace Ellalia.Mobile.AppXF.Services
         {
             if (_marketplaceApi == null)
             {
-                _marketplaceApi = RestService.For<IMarketplaceApi>(GetHttpClient(UrlConstants.MarketplaceBaseUrl, true, false));
+                _marketplaceApi = RestService.For<IMarketplaceApi>(GetHttpClient(UrlConstants.MarketplaceBaseUrl, true, false), new RefitSettings(new NewtonsoftJsonContentSerializer()));
             }
 
             return _marketplaceApi;
@@ -814,7 +813,7 @@ namespace Ellalia.Mobile.AppXF.Services
         {
             if (_anonymousWebApi == null)
             {
-                _anonymousWebApi = RestService.For<IAnonymousWebApi>(GetHttpClient(UrlConstants.MyBcBaseUrl, false, false));
+                _anonymousWebApi = RestService.For<IAnonymousWebApi>(GetHttpClient(UrlConstants.MyBcBaseUrl, false, false), new RefitSettings(new NewtonsoftJsonContentSerializer()));
             }
 
             return _anonymousWebApi;
@@ -830,7 +829,7 @@ namespace Ellalia.Mobile.AppXF.Services
 		{
             if (_iwebApi == null || UserService.ResetWebApiToken)
             {
-                _iwebApi = RestService.For<IWebApi>(GetHttpClient(UrlConstants.MyBcBaseUrl, true, true));
+                _iwebApi = RestService.For<IWebApi>(GetHttpClient(UrlConstants.MyBcBaseUrl, true, true), new RefitSettings(new NewtonsoftJsonContentSerializer()));
             }
 
             return _iwebApi;
@@ -844,7 +843,7 @@ namespace Ellalia.Mobile.AppXF.Services
 		{
 			if (_bRewardsApi == null || UserService.ResetWebApiToken)
 			{
-				_bRewardsApi = RestService.For<IBRewardsApi>(GetHttpClient(UrlConstants.MyBcBaseUrl, true, true));
+				_bRewardsApi = RestService.For<IBRewardsApi>(GetHttpClient(UrlConstants.MyBcBaseUrl, true, true), new RefitSettings(new NewtonsoftJsonContentSerializer()));
 			}
 
 			return _bRewardsApi;

@@ -182,7 +182,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                     }
                     ViewHelper.RaiseShowUrl(
                         UrlConstants.bRewardsRedeemUrl,
-                        useCustomBrowser: true
+                        inBrowserController: true
                     );
                     break;
                 case "howToEarn":

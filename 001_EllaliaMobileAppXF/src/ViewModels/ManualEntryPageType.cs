@@ -4,7 +4,6 @@ using Ellalia.Mobile.AppXF.Extensions;
 using Ellalia.Mobile.AppXF.Models;
 using Ellalia.Mobile.AppXF.Resources;
 using Ellalia.Mobile.AppXF.Services;
-using Ellalia.Mobile.AppXF.Utils;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

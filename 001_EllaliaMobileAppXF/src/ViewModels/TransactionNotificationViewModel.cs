@@ -84,7 +84,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                     CustomerAccountName = _onlineTransactionInfo.CustomerAccountName,
                     CustomerCardNumber = _onlineTransactionInfo.CustomerCardNumber,
                     CustomerEmail = IsSendToMyAddress ? AccountDetails.Email : string.Empty,
-                    AuthNo = _onlineTransactionInfo.AuthNo.ToString(),
+                    AuthNo = _onlineTransactionInfo.AuthNumber.ToString(),
                     Amount = amount,
                     FormattedAmount = formattedAmount,
                     TradeCurrency = _onlineTransactionInfo.CurrencyCode,

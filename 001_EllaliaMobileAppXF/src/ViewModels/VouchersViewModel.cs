@@ -4,13 +4,10 @@ using Ellalia.Mobile.AppXF.Constants;
 using Ellalia.Mobile.AppXF.Services;
 using Ellalia.Mobile.AppXF.Resources;
 using Ellalia.Mobile.AppXF.Helpers;
-using Ellalia.Mobile.AppXF.XFToolKit.ViewModels;
 using Xamarin.Forms;
 using Ellalia.Mobile.AppXF.Enums;
-using OtherUtility = Ellalia.Mobile.AppXF.OtherResources.Utility;
 using OtherImages = Ellalia.Mobile.AppXF.OtherResources.Images;
 using System.Diagnostics;
-using Ellalia.Mobile.AppXF.CustomViews;
 using System.Threading.Tasks;
 using System.Linq;
 using System;
@@ -227,11 +224,11 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                         {
                             foreach (MerchantCredit merchant in products.MerchantCredits)
                             {
-                                // Outlet distances are in the units ViewHelper.GetDistance
-                                // returns; a merchant's Distance is its nearest outlet.
+                                // Outlet distances are in kilometres, as ViewHelper.GetDistance
+                                // returns them for 'K'; a merchant's Distance is its nearest outlet.
                                 foreach (OutletLocation outlet in merchant.OutletLocations)
                                 {
-                                    outlet.Distance = ViewHelper.GetDistance(outlet.Lat, outlet.Lon, _location.Latitude, _location.Longitude);
+                                    outlet.Distance = ViewHelper.GetDistance(outlet.Lat, outlet.Lon, _location.Latitude, _location.Longitude, 'K');
                                 }
                                 if (merchant.OutletLocations?.Count > 0)
                                     merchant.Distance = merchant.OutletLocations.Min(x => x.Distance);

@@ -11,7 +11,6 @@ using Android.Util;
 
 namespace Ellalia.Mobile.Droid.Services
 {
-    using System.Diagnostics;
     using Ellalia.Mobile.AppXF.Models;
     using Ellalia.Mobile.AppXF.Services;
     using Xamarin.Forms;

@@ -1,0 +1,8 @@
+namespace Ellalia.Mobile.AppXF.Enums
+{
+    public enum AccountStatus
+    {
+        NotRegistered,
+        Restricted
+    }
+}

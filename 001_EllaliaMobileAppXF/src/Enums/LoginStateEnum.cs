@@ -1,0 +1,13 @@
+namespace Ellalia.Mobile.AppXF.Enums
+{
+    public enum LoginStateEnum
+    {
+        Successful,
+        NotRegistered,
+        Restricted,
+        Failed,
+        LoggingIn,
+        OutdatedVersion,
+        ReLogin
+    }
+}

@@ -1,0 +1,9 @@
+namespace Ellalia.Mobile.AppXF.Enums
+{
+    public enum MapPinTypes
+    {
+        Directory,
+        Listing,
+        Voucher
+    }
+}

@@ -1,0 +1,8 @@
+namespace Ellalia.Mobile.AppXF.Enums
+{
+    public enum OnlineTransactionType
+    {
+        PayMember = 0,
+        ProcessSale = 1
+    }
+}

@@ -1,0 +1,10 @@
+namespace Ellalia.Mobile.AppXF.Enums
+{
+    public enum ValidateType
+    {
+        Amount,
+        AccountName,
+        AccountNumber,
+        All
+    }
+}

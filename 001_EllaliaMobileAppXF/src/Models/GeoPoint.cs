@@ -1,0 +1,19 @@
+namespace Ellalia.Mobile.AppXF.Models
+{
+    public class GeoPoint
+    {
+        public GeoPoint()
+        {
+        }
+
+        public GeoPoint(double latitude, double longitude)
+        {
+            Latitude = latitude;
+            Longitude = longitude;
+        }
+
+        public double Latitude { get; set; }
+
+        public double Longitude { get; set; }
+    }
+}

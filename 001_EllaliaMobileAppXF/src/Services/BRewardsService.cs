@@ -1,0 +1,36 @@
+using System.Threading.Tasks;
+using Ellalia.Mobile.AppXF.Models;
+using MvvmCross;
+
+namespace Ellalia.Mobile.AppXF.Services
+{
+    /// <summary>
+    /// The bRewards programme: the member's agreement, bPoints activity and business referrals.
+    /// </summary>
+    public class BRewardsService : IBRewardsService
+    {
+        private const string AgreementType = "bRewards";
+
+        private IWebService WebService => Mvx.IoCProvider.Resolve<IWebService>();
+
+        public async Task<AgreementDto> GetAgreement()
+        {
+            return (await WebService.GetAgreement(AgreementType)).Content;
+        }
+
+        public async Task<RewardActivityDto> GetbPointsTransactions()
+        {
+            return (await WebService.GetbPointsTransactions()).Content;
+        }
+
+        public async Task<bool> AddAgreement()
+        {
+            return (await WebService.AddAgreement(AgreementType)).Content;
+        }
+
+        public async Task<bool> AddReferral(MemberReferralDto memberReferral)
+        {
+            return (await WebService.AddReferral(memberReferral)).Content;
+        }
+    }
+}

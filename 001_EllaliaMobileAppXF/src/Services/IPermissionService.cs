@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace Ellalia.Mobile.AppXF.Services
+{
+    public interface IPermissionService
+    {
+        bool IsCameraAuthorized { get; }
+
+        Task<bool> RequestCameraPermission();
+    }
+}
