@@ -1,4 +1,3 @@
-using Ellalia.Mobile.AppXF.Behaviors;
 using ZXing;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
