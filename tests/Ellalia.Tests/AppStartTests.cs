@@ -27,10 +27,15 @@ namespace Ellalia.Tests
         /// <summary>
         /// Builds the app as the setup does.
         /// </summary>
-        internal static MvxApp InitializeApp()
+        internal static void UseDataFolder()
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataFolder);
             Environment.SetEnvironmentVariable("ELLALIA_DATA_DIR", DataFolder);
+        }
+
+        internal static MvxApp InitializeApp()
+        {
+            UseDataFolder();
             var ioc = MvxIoCProvider.Initialize();
             ioc.RegisterSingleton<IMvxMessenger>(new MvxMessenger());
             var app = ioc.IoCConstruct<MvxApp>();
@@ -38,12 +43,6 @@ namespace Ellalia.Tests
             ioc.RegisterSingleton<IMvxNavigationService>(new MvxNavigationService());
             app.Initialize();
             return app;
-        }
-
-        private static void WaitFor(Func<bool> condition)
-        {
-            for (var i = 0; i < 100 && !condition(); i++) Thread.Sleep(50);
-            Assert.True(condition());
         }
 
         [Fact]
@@ -56,7 +55,7 @@ namespace Ellalia.Tests
             var database = Mvx.IoCProvider.Resolve<IDatabaseService>();
             Assert.Equal(5, database.Count<VELLELORLanguage>());
             Assert.Equal(7, database.Count<VELLELORCountry>());
-            WaitFor(() => Settings.DatabaseImportDate != DateTime.MinValue);
+            TestPhone.WaitFor(() => Settings.DatabaseImportDate != DateTime.MinValue);
 
             // A later start on the same install keeps what the first one left.
             database.RecreateTable<VELLELORLanguage>();
