@@ -12,10 +12,8 @@ namespace Plugin.Settings.Abstractions
     {
         DateTime GetValueOrDefault(string key, DateTime defaultValue, string fileName = null);
         int GetValueOrDefault(string key, int defaultValue, string fileName = null);
-        string GetValueOrDefault(string key, string defaultValue, string fileName = null);
         bool AddOrUpdateValue(string key, DateTime value, string fileName = null);
         bool AddOrUpdateValue(string key, int value, string fileName = null);
-        bool AddOrUpdateValue(string key, string value, string fileName = null);
     }
 }
 
@@ -71,16 +69,10 @@ namespace Plugin.Settings
         public int GetValueOrDefault(string key, int defaultValue, string fileName = null) =>
             Get(key, fileName) is string s ? int.Parse(s, CultureInfo.InvariantCulture) : defaultValue;
 
-        public string GetValueOrDefault(string key, string defaultValue, string fileName = null) =>
-            Get(key, fileName) ?? defaultValue;
-
         public bool AddOrUpdateValue(string key, DateTime value, string fileName = null) =>
             Set(key, value.ToUniversalTime().Ticks.ToString(CultureInfo.InvariantCulture), fileName);
 
         public bool AddOrUpdateValue(string key, int value, string fileName = null) =>
             Set(key, value.ToString(CultureInfo.InvariantCulture), fileName);
-
-        public bool AddOrUpdateValue(string key, string value, string fileName = null) =>
-            Set(key, value, fileName);
     }
 }

@@ -26,6 +26,9 @@ namespace Ellalia.Tests
 
         internal static Activity Start()
         {
+            // The previous test's app shares this process: let the work it left pending (a search
+            // half a second after typing) end, as it would with its own process.
+            Thread.Sleep(1000);
             AppStartTests.UseDataFolder();
             Environment.SetEnvironmentVariable("ELLALIA_SERVER", Server.HttpUrl);
             Environment.SetEnvironmentVariable("ELLALIA_SIGNIN", new Uri(Server.HttpsUrl).Authority);
@@ -43,7 +46,14 @@ namespace Ellalia.Tests
             OnMain(() => viewModel.Username = username);
             OnMain(() => viewModel.Password = password);
             Tap(login, "login");
-            return WaitForTop<DashboardActivity>();
+            try
+            {
+                return WaitForTop<DashboardActivity>();
+            }
+            catch (TimeoutException e)
+            {
+                throw new TimeoutException($"{e.Message}; login shows '{viewModel.MessageLine1}' '{viewModel.ErrorMessageLine1}' '{viewModel.ErrorMessageLine2}'", e);
+            }
         }
 
         internal static Page PageOf(Activity activity) => Phone.PageOf(activity);
@@ -97,5 +107,27 @@ namespace Ellalia.Tests
             }
             return null;
         }
+
+        /// <summary>
+        /// Picks the dashboard's side-menu entry the match finds, as the user's tap on its row does.
+        /// </summary>
+        internal static void PickSideMenu(Activity dashboard, Func<Ellalia.Mobile.AppXF.Models.SideMenuModel, bool> match)
+        {
+            var page = (SlideOverKit.MenuContainerPage)PageOf(dashboard);
+            var viewModel = (DashboardViewModel)page.BindingContext;
+            WaitFor(() => viewModel.SideMenuList?.Exists(m => match(m)) == true);
+            OnMain(() => Find<ListView>(page.SlideMenu, _ => true).SelectedItem = viewModel.SideMenuList.Find(m => match(m)));
+        }
+
+        /// <summary>
+        /// The user leaves the entry field with that tag: it gains and then loses focus.
+        /// </summary>
+        internal static void Leave(Element root, string tag) => OnMain(() =>
+        {
+            var entry = Find<Ellalia.Mobile.AppXF.Controls.FloatingEntryLabel>(root, e => e.Tag == tag);
+            entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+            entry.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+            return entry;
+        });
     }
 }

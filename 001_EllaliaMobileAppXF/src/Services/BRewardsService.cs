@@ -18,9 +18,13 @@ namespace Ellalia.Mobile.AppXF.Services
             return (await WebService.GetAgreement(AgreementType)).Content;
         }
 
+        // CanViewMyStatement is not on the wire: it is the member's statement access.
         public async Task<RewardActivityDto> GetbPointsTransactions()
         {
-            return (await WebService.GetbPointsTransactions()).Content;
+            var activity = (await WebService.GetbPointsTransactions()).Content;
+            if (activity != null)
+                activity.CanViewMyStatement = await Mvx.IoCProvider.Resolve<IUserService>().CanUserViewMyBCStatement();
+            return activity;
         }
 
         public async Task<bool> AddAgreement()

@@ -79,7 +79,8 @@ namespace Ellalia.Mobile.AppXF.Services
         public async Task<List<DirectoryListing>> GetFavouriteDirectoryListings()
         {
             var result = await WebService.GetFavouriteDirectoryListings();
-            return result.Content;
+            // Null when the account has no PersonId.
+            return result?.Content;
         }
     }
 }

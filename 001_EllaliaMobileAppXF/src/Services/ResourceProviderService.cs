@@ -33,6 +33,7 @@ namespace Ellalia.Mobile.AppXF.Services
         {
             var userSettingsAppLanguage = UserSettingsService.GetSetting(SettingsTypeEnum.AppLanguage);
             var userSettingMyBCLanguage = UserSettingsService.GetSetting(SettingsTypeEnum.MyBCLanguage);
+            string languageCode = null;
 
             // On first login, or when neither language setting exists, the device locale is used.
             if (Settings.LastLoginDate == DateTime.MinValue || (userSettingsAppLanguage == null && userSettingMyBCLanguage == null))
@@ -48,6 +49,7 @@ namespace Ellalia.Mobile.AppXF.Services
                     var value = userSettingsAppLanguage?.Value ?? userSettingMyBCLanguage?.Value;
                     var cultureCode = value.Split('-')[0];
                     Culture = new CultureInfo(cultureCode);
+                    languageCode = value;
                 }
                 catch (Exception e)
                 {
@@ -57,7 +59,9 @@ namespace Ellalia.Mobile.AppXF.Services
                 }
             }
 
-            LanguageService.MyLanguage = new Language(Culture.Name);
+            // The language keeps the saved code whole ("th-TH"), as the device path gives it, for
+            // the code that compares it.
+            LanguageService.MyLanguage = new Language(languageCode ?? Culture.Name);
 
             // Thread defaults stay invariant, so number and date formatting does not follow the
             // chosen UI language.

@@ -58,6 +58,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                     StartLocationService();
                     break;
                 case GPSPermissionEnums.Denied:
+                case GPSPermissionEnums.Declined:
                     LocationsSuggestionList?.Clear();
                     tempLocations?.Clear();
                     break;

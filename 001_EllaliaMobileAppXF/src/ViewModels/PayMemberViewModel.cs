@@ -22,14 +22,22 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
 
         /// <summary>
-        /// The permission check is fire-and-forget and can finish after the constructor returns.
-        /// Scanning is turned on before the result is known.
+        /// Scanning is turned on before the camera permission is known.
         /// </summary>
         public PayMemberViewModel()
         {
             ScanCommand = new MvxCommand(ScanCommandMethod);
-            CheckPermission();
             IsAnalyzing = true;
+        }
+
+        /// <summary>
+        /// The permission check is fire-and-forget. It runs once the scanner screen exists, so the
+        /// permission answer reaches that screen.
+        /// </summary>
+        public override void ViewCreated()
+        {
+            base.ViewCreated();
+            CheckPermission();
         }
 
         protected override void LanguageChanged(string vmName)

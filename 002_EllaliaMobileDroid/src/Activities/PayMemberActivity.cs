@@ -39,5 +39,13 @@ namespace Ellalia.Mobile.Droid.Activities
             set.Bind(rootAppX).For(v => v.BindingContext).To(vm => vm);
             set.Apply();
         }
+
+        // The camera request made by this screen's view model (PermissionService) answers here.
+        public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Android.Content.PM.Permission[] grantResults)
+        {
+            base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            if (requestCode == (int)Enums.PermissionId.ScanAndPayCamera && this.CheckSelfPermission(Android.Manifest.Permission.Camera) != Android.Content.PM.Permission.Granted)
+                MvvmCross.Mvx.IoCProvider.Resolve<AppXF.Services.IAlertService>().Toast(AppXF.Resources.AppResource.Error_NoCamera);
+        }
     }
 }

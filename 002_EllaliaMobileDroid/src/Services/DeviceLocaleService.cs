@@ -49,7 +49,9 @@ namespace Ellalia.Mobile.Droid.Services
         /// </summary>
         private Auth0Client GetAuthClient()
         {
-            return _client ?? (_client = new Auth0Client(new Auth0ClientOptions { Domain = UrlConstants.Auth0Domain, ClientId = UrlConstants.Auth0ClientId, Scope = "openid email profile user_metadata app_metadata picture", Browser = BrowserService.BrowserDelegate }));
+            // The callback is the one LoginActivity's intent filter takes, whatever the sign-in domain.
+            return _client ?? (_client = new Auth0Client(new Auth0ClientOptions { Domain = UrlConstants.Auth0Domain, ClientId = UrlConstants.Auth0ClientId, Scope = "openid email profile user_metadata app_metadata picture", Browser = BrowserService.BrowserDelegate,
+                RedirectUri = "com.ellalia.mobile.droid.feature://login-tenant.example/android/com.ellalia.mobile.droid.feature/callback" }));
         }
 
         public void SetLocale(CultureInfo ci)
