@@ -55,6 +55,10 @@ namespace Ellalia.Tests
             Assert.Equal(new[] { "Ponsonby Cafe", "Wellington Bistro" }, wallet.WalletList.Select(v => v.MerchantName));
             Assert.InRange(wallet.WalletList[0].Distance, 1, 3);
             Assert.InRange(wallet.WalletList[1].Distance, 480, 500);
+            // The card shows the distance in the units the member chose.
+            var units = Mvx.IoCProvider.Resolve<IUserSettingsService>().UserDistanceType;
+            var shown = TestPhone.OnMain(() => ((Xamarin.Forms.ViewCell)TestPhone.Find<Xamarin.Forms.ListView>(page, _ => true).TemplatedItems[1]).View);
+            Assert.NotNull(TestPhone.Find<Xamarin.Forms.Label>(shown, l => l.Text == wallet.WalletList[1].Distance.FormatDistance() && l.Text.EndsWith(units.ShortName)));
 
             TestPhone.OnMain(() => wallet.SearchBarText = "bistro");
             Assert.Equal("Wellington Bistro", Assert.Single(wallet.WalletList).MerchantName);
