@@ -2,7 +2,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Json;
 using Android.App;
-using Ellalia.Mobile.AppXF.Controls;
 using Ellalia.Mobile.AppXF.Resources;
 using Ellalia.Mobile.AppXF.ViewModels;
 using Ellalia.Mobile.Droid.Activities;
@@ -25,15 +24,6 @@ namespace Ellalia.Tests
             client.DefaultRequestHeaders.Add("Authorization", "Bearer " + Server.Issue(Member(username)));
             client.PostAsJsonAsync(TestPhone.Server.HttpUrl + "/api/Online/Transaction/" + route, new { TransactionId = transactionId }).Result.EnsureSuccessStatusCode();
         }
-
-        // The user leaves the entry field with that tag: it loses focus.
-        private static void Leave(Element root, string tag) => TestPhone.OnMain(() =>
-        {
-            var entry = TestPhone.Find<FloatingEntryLabel>(root, e => e.Tag == tag);
-            ((IElementController)entry).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
-            ((IElementController)entry).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
-            return entry;
-        });
 
         private static (Activity Top, ProcessSaleViewModel Sale) OpenSale(string username = "nz@ellalia.test", string password = "Kiwi123!")
         {
@@ -190,16 +180,16 @@ namespace Ellalia.Tests
             Assert.Equal(AppResource.Error_AccountName_Required, entry.AccountNameError);
             Assert.Equal(AppResource.Error_Amount_Required, entry.AmountError);
             TestPhone.OnMain(() => entry.AccountNumber = "6400-0000");
-            Leave(page, "accountNumber");
+            TestPhone.Leave(page, "accountNumber");
             Assert.Equal(AppResource.Error_AccountNumber_NotValid, entry.AccountNumberError);
 
             // The server refuses a name that is not the card's.
             TestPhone.OnMain(() => entry.AccountNumber = "6400000000000042");
             TestPhone.OnMain(() => entry.AccountName = "Someone Else");
             TestPhone.OnMain(() => entry.Amount = "500");
-            Leave(page, "accountNumber");
-            Leave(page, "accountName");
-            Leave(page, "amount");
+            TestPhone.Leave(page, "accountNumber");
+            TestPhone.Leave(page, "accountName");
+            TestPhone.Leave(page, "amount");
             TestPhone.Tap(page, "next");
             var confirmTop = TestPhone.WaitForTop<SaleConfirmActivity>();
             var confirm = TestPhone.ViewModelOf<SaleConfirmViewModel>(confirmTop);
