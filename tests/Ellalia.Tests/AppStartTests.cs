@@ -35,6 +35,7 @@ namespace Ellalia.Tests
 
         internal static MvxApp InitializeApp()
         {
+            TestPhone.BackOut();
             UseDataFolder();
             var ioc = MvxIoCProvider.Initialize();
             ioc.RegisterSingleton<IMvxMessenger>(new MvxMessenger());

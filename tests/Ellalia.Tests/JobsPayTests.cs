@@ -47,12 +47,8 @@ namespace Ellalia.Tests
         // Back from the pay screens to the dashboard.
         private static void BackToDashboard()
         {
-            while (!(Application.TopActivity is DashboardActivity))
-            {
-                var top = Application.TopActivity;
-                TestPhone.OnMain(() => { top.OnBackPressed(); return true; });
-                TestPhone.WaitFor(() => Application.TopActivity != top);
-            }
+            TestPhone.BackOut();
+            Assert.IsType<DashboardActivity>(Application.TopActivity);
         }
 
         // Dashboard "pay", then "manualSale": the form to type a payee into.

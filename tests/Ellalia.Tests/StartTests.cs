@@ -68,6 +68,9 @@ namespace Ellalia.Tests
                     var screen = (BindableObject)Activator.CreateInstance(type);
                     if (viewModelType != null && !viewModelType.IsAbstract)
                         screen.BindingContext = Mvx.IoCProvider.IoCConstruct(viewModelType);
+                    // The confirmation screens start their clock when made; leaving them stops it.
+                    (screen.BindingContext as PaymentConfirmViewModel)?.Close(null);
+                    (screen.BindingContext as SaleConfirmViewModel)?.Close(null);
                     return screen;
                 });
             }

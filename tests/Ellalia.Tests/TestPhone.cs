@@ -28,11 +28,27 @@ namespace Ellalia.Tests
         {
             // The previous test's app shares this process: let the work it left pending (a search
             // half a second after typing) end, as it would with its own process.
+            BackOut();
             Thread.Sleep(1000);
             AppStartTests.UseDataFolder();
             Environment.SetEnvironmentVariable("ELLALIA_SERVER", Server.HttpUrl);
             Environment.SetEnvironmentVariable("ELLALIA_SIGNIN", new Uri(Server.HttpsUrl).Authority);
             return Phone.Start(Timeout);
+        }
+
+        /// <summary>
+        /// The member leaves the open screens with their back buttons, whose view models stop the
+        /// clocks they run; the screens left open would otherwise tick on into the next start.
+        /// </summary>
+        internal static void BackOut()
+        {
+            while (Android.App.Application.TopActivity is Activity top && PageOf(top) is Page page
+                && OnMain(() => Find<Button>(page, b => b.CommandParameter as string == "back")) != null)
+            {
+                Tap(page, "back");
+                try { Phone.WaitForTop(a => a != top, TimeSpan.FromSeconds(5)); }
+                catch (TimeoutException) { return; }
+            }
         }
 
         /// <summary>
