@@ -21,7 +21,7 @@ namespace Ellalia.Tests
     public class JobsDashboardTests
     {
         // Payments in other tests move the member's funds on the server.
-        private static string NzBalance => TestPhone.Server.State.Seed.Members.First(m => m.Username == "nz@ellalia.test") is var m ? m.Money(m.Balance) : null;
+        private static string NzBalance => TestPhone.Member("nz@ellalia.test") is var m ? m.Money(m.Balance) : null;
 
         [Fact]
         public void TheDashboardShowsTilesBalanceAndTheSideMenuByFeaturesAndRefreshesTheLocalData()

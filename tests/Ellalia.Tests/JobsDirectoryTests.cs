@@ -271,7 +271,7 @@ namespace Ellalia.Tests
             Assert.Equal(AppResource.Error_LocationNotEnabled, Search("", "").Vm.EmptyResultMessage);
 
             // Favourites of a member with none, and of an account without a person (M11).
-            var member = TestPhone.Server.State.Seed.Members.First(m => m.Username == "basic@ellalia.test");
+            var member = TestPhone.Member("basic@ellalia.test");
             member.PersonId = 0;
             try
             {

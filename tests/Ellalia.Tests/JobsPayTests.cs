@@ -15,8 +15,6 @@ namespace Ellalia.Tests
     {
         private static EllaliaApi.State Server => TestPhone.Server.State;
 
-        private static Member Member(string username) => Server.Seed.Members.First(m => m.Username == username);
-
         // A transaction on the server, as the merchant's phone opened it.
         private static Transaction Add(Transaction transaction)
         {
@@ -87,12 +85,12 @@ namespace Ellalia.Tests
         public void EachAcceptedQrCodeOpensItsPaymentToConfirm()
         {
             var dashboard = TestPhone.SignIn("za@ellalia.test", "Cape123!");
-            var sale = Add(new Transaction { Type = TxType.ProcessSale, Merchant = Member("au@ellalia.test"), Amount = 30, CurrencyCode = "AUD" });
+            var sale = Add(new Transaction { Type = TxType.ProcessSale, Merchant = TestPhone.Member("au@ellalia.test"), Amount = 30, CurrencyCode = "AUD" });
 
             var confirm = Scan(OpenScanner(dashboard), $"BCQR|bc1.0|{sale.Id}|AUD|30|100002610001|HARBOUR CAFE PTY LTD");
             TestPhone.WaitFor(() => confirm.ShowAcceptCheckBox);
             Assert.Equal("Harbour Cafe Pty Ltd", confirm.MerchantName);
-            Assert.Equal(Member("za@ellalia.test"), sale.Customer);
+            Assert.Equal(TestPhone.Member("za@ellalia.test"), sale.Customer);
             BackToDashboard();
 
             confirm = Scan(OpenScanner(dashboard), "qrp|1|BQ1001|x|x|x|Harbour Cafe");
@@ -153,7 +151,7 @@ namespace Ellalia.Tests
         public void AConfirmedPaymentMovesTheFundsAndSavesThePayee()
         {
             var dashboard = TestPhone.SignIn();
-            var (customer, merchant) = (Member("nz@ellalia.test"), Member("za@ellalia.test"));
+            var (customer, merchant) = (TestPhone.Member("nz@ellalia.test"), TestPhone.Member("za@ellalia.test"));
             var (customerBalance, merchantBalance) = (customer.Balance, merchant.Balance);
 
             var (_, confirm) = PayManually(dashboard, "100003270001", "Cape Crafts CC", "15", save: true);
@@ -243,7 +241,7 @@ namespace Ellalia.Tests
             BackToDashboard();
 
             // A code already paid by another member, more than the funds.
-            var paid = Add(new Transaction { Type = TxType.ProcessSale, Status = TxStatus.Completed, Merchant = Member("au@ellalia.test"), Customer = Member("nz@ellalia.test"), Amount = 1 });
+            var paid = Add(new Transaction { Type = TxType.ProcessSale, Status = TxStatus.Completed, Merchant = TestPhone.Member("au@ellalia.test"), Customer = TestPhone.Member("nz@ellalia.test"), Amount = 1 });
             confirm = Scan(OpenScanner(dashboard), $"BCQR|bc1.0|{paid.Id}|NZD|1|{paid.Merchant.AccountNumber}|X");
             TestPhone.WaitFor(() => confirm.PleaseConfirmText == AppResource.PayConfirm_TransactionNotCreated.ToUpper());
             BackToDashboard();

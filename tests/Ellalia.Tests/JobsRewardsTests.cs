@@ -19,13 +19,11 @@ namespace Ellalia.Tests
     {
         private static EllaliaApi.State Server => TestPhone.Server.State;
 
-        private static Member Member(string username) => Server.Seed.Members.First(m => m.Username == username);
-
         // The NZ member (the account signee) with the agreement unsigned or signed by all on the
         // server, then the dashboard's bRewards button.
         private static (Activity Top, BRewardsViewModel Rewards) OpenRewards(bool signed)
         {
-            var agreement = Member("nz@ellalia.test").Agreement;
+            var agreement = TestPhone.Member("nz@ellalia.test").Agreement;
             lock (Server.Gate)
                 agreement.HasSigned = agreement.HasAccountSigneeSigned = signed;
             TapRewards(TestPhone.SignIn());
@@ -81,7 +79,7 @@ namespace Ellalia.Tests
             TestPhone.Tap(page, "continue");
             TestPhone.WaitFor(() => rewards.EnableEarnIcon && rewards.EnableRedeemIcon && rewards.EnableActivityIcon);
             Assert.True(rewards.EarnAndRedeemActivityButtonsUnlocked);
-            Assert.True(Member("nz@ellalia.test").Agreement.HasSigned);
+            Assert.True(TestPhone.Member("nz@ellalia.test").Agreement.HasSigned);
 
             TestPhone.Tap(page, "back");
             TestPhone.WaitForTop<DashboardActivity>();
@@ -114,7 +112,7 @@ namespace Ellalia.Tests
             TestPhone.WaitFor(() => Server.Records.Any(r => r.Kind == "Referral" && r.Body["Prospect"]?["BusinessName"]?.ToString() == "Kauri Joinery"));
             var body = Server.Records.Last(r => r.Kind == "Referral").Body;
             Assert.Equal("Retail", body["Prospect"]["Industry"].ToString());
-            Assert.Equal(Member("nz@ellalia.test").CardNumber, body["Referrer"]["CardNumber"].ToString());
+            Assert.Equal(TestPhone.Member("nz@ellalia.test").CardNumber, body["Referrer"]["CardNumber"].ToString());
             Assert.Equal("Mere", body["Contacts"][0]["FirstName"].ToString());
             TestPhone.Tap(page, "back");
             TestPhone.WaitForTop<EarnBPointsActivity>();

@@ -15,13 +15,11 @@ namespace Ellalia.Tests
     {
         private static EllaliaApi.State Server => TestPhone.Server.State;
 
-        private static Member Member(string username) => Server.Seed.Members.First(m => m.Username == username);
-
         // The customer's phone: a second member's calls to the server's routes.
         private static void CustomerPosts(string username, string route, int transactionId)
         {
             using var client = new HttpClient();
-            client.DefaultRequestHeaders.Add("Authorization", "Bearer " + Server.Issue(Member(username)));
+            client.DefaultRequestHeaders.Add("Authorization", "Bearer " + Server.Issue(TestPhone.Member(username)));
             client.PostAsJsonAsync(TestPhone.Server.HttpUrl + "/api/Online/Transaction/" + route, new { TransactionId = transactionId }).Result.EnsureSuccessStatusCode();
         }
 
@@ -45,7 +43,7 @@ namespace Ellalia.Tests
         {
             var (top, sale) = OpenSale();
             var page = TestPhone.PageOf(top);
-            var (merchant, customer) = (Member("nz@ellalia.test"), Member("au@ellalia.test"));
+            var (merchant, customer) = (TestPhone.Member("nz@ellalia.test"), TestPhone.Member("au@ellalia.test"));
             var (merchantBalance, customerBalance) = (merchant.Balance, customer.Balance);
 
             TestPhone.OnMain(() => sale.Amount = "25");
@@ -100,7 +98,7 @@ namespace Ellalia.Tests
         public void ATypedCardSaleIsConfirmedPaidAndSavedToTheAddressBook()
         {
             var (top, entry) = OpenManualEntry();
-            var (merchant, customer) = (Member("nz@ellalia.test"), Member("za@ellalia.test"));
+            var (merchant, customer) = (TestPhone.Member("nz@ellalia.test"), TestPhone.Member("za@ellalia.test"));
             var (merchantBalance, customerBalance) = (merchant.Balance, customer.Balance);
             TestPhone.OnMain(() => entry.AccountNumber = "2700 0000 0000 0031");
             TestPhone.OnMain(() => entry.AccountName = "cape crafts cc");
@@ -205,13 +203,13 @@ namespace Ellalia.Tests
             confirmTop = TestPhone.WaitForTop<SaleConfirmActivity>();
             confirm = TestPhone.ViewModelOf<SaleConfirmViewModel>(confirmTop);
             TestPhone.WaitFor(() => confirm.ShowAcceptCheckBox);
-            var balance = Member("basic@ellalia.test").Balance;
+            var balance = TestPhone.Member("basic@ellalia.test").Balance;
             TestPhone.OnMain(() => confirm.Accepted = true);
             TestPhone.Tap(TestPhone.PageOf(confirmTop), "pay");
             TestPhone.WaitFor(() => confirm.PleaseConfirmText == AppResource.PaymentCompleted_Failed);
             Assert.Equal(AppResource.PleaseContactYourNationalHeadOffice, confirm.ErrorMessage);
             Assert.False(confirm.CenterMenuEnabled);
-            Assert.Equal(balance, Member("basic@ellalia.test").Balance);
+            Assert.Equal(balance, TestPhone.Member("basic@ellalia.test").Balance);
         }
     }
 }

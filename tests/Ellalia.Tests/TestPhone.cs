@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
@@ -23,6 +24,9 @@ namespace Ellalia.Tests
         private static RunningServer _server;
 
         internal static RunningServer Server => _server ??= EllaliaApi.Server.Start("http://127.0.0.1:0", "https://localhost:0");
+
+        // A seeded member, as the server holds it.
+        internal static Member Member(string username) => Server.State.Seed.Members.First(m => m.Username == username);
 
         internal static Activity Start()
         {
