@@ -59,7 +59,7 @@ namespace Ellalia.Tests
             var page = TestPhone.PageOf(top);
 
             Assert.True(rewards.EarnRedeemActivityButtonsPadlocked);
-            Assert.False(rewards.EnableRedeemIcon);
+            Assert.False(TestPhone.CanTap(page, "earnIcon") || TestPhone.CanTap(page, "redeemIcon") || TestPhone.CanTap(page, "continue"));
             Assert.True(rewards.ShowTAndCCheckbox);
             Assert.Equal(AppResource.IAndMyCardholderIAgree, rewards.IAgreeCheckboxText);
 
@@ -77,7 +77,7 @@ namespace Ellalia.Tests
 
             TestPhone.OnMain(() => rewards.IsTermsAndAgreementsChecked = true);
             TestPhone.Tap(page, "continue");
-            TestPhone.WaitFor(() => rewards.EnableEarnIcon && rewards.EnableRedeemIcon && rewards.EnableActivityIcon);
+            TestPhone.WaitFor(() => TestPhone.CanTap(page, "earnIcon") && TestPhone.CanTap(page, "redeemIcon") && TestPhone.CanTap(page, "activitiesIcon"));
             Assert.True(rewards.EarnAndRedeemActivityButtonsUnlocked);
             Assert.True(TestPhone.Member("nz@ellalia.test").Agreement.HasSigned);
 
@@ -153,6 +153,7 @@ namespace Ellalia.Tests
             var rewards = TestPhone.ViewModelOf<BRewardsViewModel>(top);
             TestPhone.WaitFor(() => rewards.ShowRedeemLockedText);
             Assert.True(rewards.EarnUnlockedAndRedeemButtonPadlocked);
+            Assert.False(TestPhone.CanTap(TestPhone.PageOf(top), "redeemIcon"));
             var opened = Browser.OpenedUrls.Count;
             TestPhone.Tap(TestPhone.PageOf(top), "redeemIcon");
             Assert.Equal(opened, Browser.OpenedUrls.Count);

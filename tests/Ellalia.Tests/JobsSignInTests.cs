@@ -89,12 +89,15 @@ namespace Ellalia.Tests
                 var login = StartAtLogin(out var page);
 
                 Assert.True(login.ShowUpdateAppLabel);
-                Assert.False(login.IsLoginButtonEnabled);
                 Assert.Equal(AppResource.Error_VersionNotSupported_Title, login.ErrorMessageLine1);
+                Assert.All(new[] { "login", "google-oauth2", "facebook", "apple", "windowslive" }, code => Assert.False(TestPhone.CanTap(page, code)));
                 TestPhone.OnMain(() => login.Username = "nz@ellalia.test");
                 TestPhone.OnMain(() => login.Password = "Kiwi123!");
+                var browsed = Application.BrowserUrls.Count;
                 TestPhone.Tap(page, "login");
+                TestPhone.Tap(page, "facebook");
                 Assert.Null(login.MessageLine1);
+                Assert.Equal(browsed, Application.BrowserUrls.Count);
                 TestPhone.Tap(page, "updateApp");
                 TestPhone.WaitFor(() => Browser.OpenedUrls.LastOrDefault()?.StartsWith("https://play.google.com/store/apps/details") == true);
             }

@@ -104,17 +104,25 @@ namespace Ellalia.Tests
         }
 
         /// <summary>
-        /// Taps the first button of the page whose command parameter is the given code.
+        /// Taps the first button of the page whose command parameter is the given code; a disabled
+        /// button does nothing, as on the phone.
         /// </summary>
-        internal static void Tap(Element root, string code)
+        internal static void Tap(Element root, string code) => OnMain(() =>
         {
-            OnMain(() =>
-            {
-                var button = Find<Button>(root, b => b.CommandParameter as string == code);
-                Assert.True(button != null, $"no button for '{code}'");
-                button.Command.Execute(button.CommandParameter);
-                return true;
-            });
+            ((IButtonController)ButtonOf(root, code)).SendClicked();
+            return true;
+        });
+
+        /// <summary>
+        /// Whether the user can tap that button: its own IsEnabled, as the screen shows it.
+        /// </summary>
+        internal static bool CanTap(Element root, string code) => OnMain(() => ButtonOf(root, code).IsEnabled);
+
+        private static Button ButtonOf(Element root, string code)
+        {
+            var button = Find<Button>(root, b => b.CommandParameter as string == code);
+            Assert.True(button != null, $"no button for '{code}'");
+            return button;
         }
 
         internal static T Find<T>(Element root, Func<T, bool> match) where T : Element
