@@ -33,6 +33,17 @@ namespace Ellalia.Tests
             Assert.False(statement.ShowPlaceholder);
         }
 
+        // The dashboard's pay button and its side menu's settings entry, then the settings screen
+        // opened from it, which is left open.
+        private static void ShowsCaptions(Android.App.Activity dashboard, string pay, string settingsEntry, string languageLabel)
+        {
+            var page = TestPhone.PageOf(dashboard);
+            TestPhone.WaitFor(() => TestPhone.OnMain(() => TestPhone.Find<Button>(page, b => b.Text == pay) != null));
+            TestPhone.PickSideMenu(dashboard, m => m.Code == CodeEnum.showSettings && m.Name == settingsEntry);
+            var settings = TestPhone.PageOf(TestPhone.WaitForTop<SettingsActivity>());
+            Assert.NotNull(TestPhone.OnMain(() => TestPhone.Find<Label>(settings, l => l.Text == languageLabel)));
+        }
+
         [Fact]
         public void SettingsChangeTheDistanceUnitsAndTheLanguage()
         {
@@ -52,12 +63,22 @@ namespace Ellalia.Tests
                 Assert.Equal("3km", 3.0.FormatDistance());
 
                 var tiles = TestPhone.ViewModelOf<DashboardViewModel>(dashboard).Promotions;
+                var english = (Pay: AppResource.PayMember, Settings: AppResource.Settings_Language, Menu: AppResource.Settings_BannerTitle.ToUpper());
                 TestPhone.OnMain(() => languagePicker.SelectedIndex = settings.LanguageList.FindIndex(l => l.Code == "th-TH"));
                 TestPhone.WaitForTop<DashboardActivity>();
                 Assert.Equal("th-TH", settingsService.GetSetting(SettingsTypeEnum.AppLanguage).Value);
                 Assert.Equal("th-TH", settingsService.UserLanguage.Code);
                 Assert.Equal("th", AppResource.Culture.Name);
                 TestPhone.WaitFor(() => TestPhone.ViewModelOf<DashboardViewModel>(dashboard).Promotions != tiles);
+
+                // The dashboard, its side menu and the settings screen read Thai, and English again once chosen.
+                Assert.True(english.Pay != AppResource.PayMember && english.Settings != AppResource.Settings_Language && english.Menu != AppResource.Settings_BannerTitle.ToUpper());
+                ShowsCaptions(dashboard, AppResource.PayMember, AppResource.Settings_BannerTitle.ToUpper(), AppResource.Settings_Language);
+                settings = (SettingsViewModel)TestPhone.PageOf(TestPhone.WaitForTop<SettingsActivity>()).BindingContext;
+                languagePicker = TestPhone.Find<Picker>(TestPhone.PageOf(Android.App.Application.TopActivity), p => p.ItemsSource == settings.LanguageList);
+                TestPhone.OnMain(() => languagePicker.SelectedIndex = settings.LanguageList.FindIndex(l => l.Code == "en-NZ"));
+                TestPhone.WaitForTop<DashboardActivity>();
+                ShowsCaptions(dashboard, english.Pay, english.Menu, english.Settings);
             }
             finally
             {

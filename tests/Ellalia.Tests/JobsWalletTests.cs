@@ -93,6 +93,7 @@ namespace Ellalia.Tests
             Assert.Equal("120 Ponsonby Rd, Auckland", details.GeocodedAddress);
             Assert.InRange(details.CurrentMerchantCredit.Distance, 1, 3);
 
+            Assert.True(TestPhone.CanTap(page, "callPhone"));
             TestPhone.Tap(page, "callPhone");
             TestPhone.WaitFor(() => PhoneDialer.DialedNumbers.LastOrDefault() == "093333333");
             TestPhone.Tap(page, "showMap");
@@ -100,7 +101,13 @@ namespace Ellalia.Tests
             TestPhone.Tap(page, "right");
             TestPhone.WaitFor(() => Browser.OpenedUrls.LastOrDefault() == "https://market.ellalia.test/p/mc1");
             TestPhone.Tap(page, "back");
-            TestPhone.WaitForTop<VouchersActivity>();
+
+            // Wellington Bistro has no contact: no call or email button to tap.
+            var wallet = TestPhone.ViewModelOf<VouchersViewModel>(TestPhone.WaitForTop<VouchersActivity>());
+            TestPhone.OnMain(() => { wallet.GoToDetailsCommand.Execute(wallet.WalletList[1]); return true; });
+            page = TestPhone.PageOf(TestPhone.WaitForTop<VoucherDetailsActivity>());
+            Assert.Equal("Wellington Bistro", ((VoucherDetailsViewModel)page.BindingContext).CurrentMerchantCredit.MerchantName);
+            Assert.False(TestPhone.CanTap(page, "callPhone") || TestPhone.CanTap(page, "email"));
         }
 
         [Fact]

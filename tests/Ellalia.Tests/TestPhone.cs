@@ -114,9 +114,14 @@ namespace Ellalia.Tests
         });
 
         /// <summary>
-        /// Whether the user can tap that button: its own IsEnabled, as the screen shows it.
+        /// Whether the user can tap that button: it is enabled and shown, with all that holds it.
         /// </summary>
-        internal static bool CanTap(Element root, string code) => OnMain(() => ButtonOf(root, code).IsEnabled);
+        internal static bool CanTap(Element root, string code) => OnMain(() =>
+        {
+            Element shown = ButtonOf(root, code);
+            while (shown is VisualElement { IsVisible: true }) shown = shown.Parent;
+            return shown is not VisualElement && ButtonOf(root, code).IsEnabled;
+        });
 
         private static Button ButtonOf(Element root, string code)
         {

@@ -59,6 +59,9 @@ namespace Ellalia.Mobile.AppXF.Services
                 }
             }
 
+            // English, which the lookups fall back to.
+            DefaultLanguage = new Language("en");
+
             // The language keeps the saved code whole ("th-TH"), as the device path gives it, for
             // the code that compares it.
             LanguageService.MyLanguage = new Language(languageCode ?? Culture.Name);
