@@ -41,15 +41,16 @@ namespace EllaliaApi
                 }
             });
 
-            // QR sale: the merchant opens a transaction that a customer claims by scanning it.
+            // QR sale: the merchant opens a transaction that a customer claims by scanning it; a
+            // refused one has no transaction to show.
             api.MapPost("/Online/Transaction/Merchant/Create", async (HttpContext c) =>
             {
                 var b = await c.Request.Body();
                 var m = c.Me();
                 lock (s.Gate)
                 {
-                    return SaleError(m, b.Dec("Amount")) is string error ? Fail(error)
-                        : Info(Add(s, new Transaction { Type = TxType.ProcessSale, Merchant = m, Amount = b.Dec("Amount"), CurrencyCode = b.Str("CurrencyCode") ?? m.CurrencyCode }));
+                    return SaleError(m, b.Dec("Amount")) is string error ? Results.BadRequest(error)
+                        : Results.Ok(Info(Add(s, new Transaction { Type = TxType.ProcessSale, Merchant = m, Amount = b.Dec("Amount"), CurrencyCode = b.Str("CurrencyCode") ?? m.CurrencyCode })));
                 }
             });
             api.MapPost("/Online/Transaction/Update", async (HttpContext c) =>

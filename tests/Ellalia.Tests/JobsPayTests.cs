@@ -42,6 +42,14 @@ namespace Ellalia.Tests
             return TestPhone.ViewModelOf<PaymentConfirmViewModel>(TestPhone.WaitForTop<PaymentConfirmActivity>());
         }
 
+        // The top screen's back button, to the scanner with its camera running again.
+        private static void BackToScanner()
+        {
+            TestPhone.Tap(TestPhone.PageOf(Application.TopActivity), "back");
+            var scanner = TestPhone.Find<ZXingScannerView>(TestPhone.PageOf(TestPhone.WaitForTop<PayMemberActivity>()), v => true);
+            TestPhone.WaitFor(() => scanner.IsScanning);
+        }
+
         // Back from the pay screens to the dashboard.
         private static void BackToDashboard()
         {
@@ -87,18 +95,23 @@ namespace Ellalia.Tests
             var dashboard = TestPhone.SignIn("za@ellalia.test", "Cape123!");
             var sale = Add(new Transaction { Type = TxType.ProcessSale, Merchant = TestPhone.Member("au@ellalia.test"), Amount = 30, CurrencyCode = "AUD" });
 
-            var confirm = Scan(OpenScanner(dashboard), $"BCQR|bc1.0|{sale.Id}|AUD|30|100002610001|HARBOUR CAFE PTY LTD");
+            var scanner = OpenScanner(dashboard);
+            var confirm = Scan(scanner, $"BCQR|bc1.0|{sale.Id}|AUD|30|100002610001|HARBOUR CAFE PTY LTD");
             TestPhone.WaitFor(() => confirm.ShowAcceptCheckBox);
             Assert.Equal("Harbour Cafe Pty Ltd", confirm.MerchantName);
             Assert.Equal(TestPhone.Member("za@ellalia.test"), sale.Customer);
-            BackToDashboard();
 
-            confirm = Scan(OpenScanner(dashboard), "qrp|1|BQ1001|x|x|x|Harbour Cafe");
+            // Back on the scanner, from the payment or from manual entry, it reads the next code.
+            BackToScanner();
+            confirm = Scan(scanner, "qrp|1|BQ1001|x|x|x|Harbour Cafe");
             TestPhone.WaitFor(() => confirm.ShowAcceptCheckBox);
             Assert.Equal("Harbour Cafe Pty Ltd", confirm.MerchantName);
-            BackToDashboard();
+            BackToScanner();
+            TestPhone.Tap(TestPhone.PageOf(Application.TopActivity), "manualSale");
+            TestPhone.WaitForTop<PayManualEntryActivity>();
+            BackToScanner();
 
-            confirm = Scan(OpenScanner(dashboard), "http://test.bucqi.com/we?|bqt|TABLE7");
+            confirm = Scan(scanner, "http://test.bucqi.com/we?|bqt|TABLE7");
             TestPhone.WaitFor(() => confirm.ShowAcceptCheckBox);
             Assert.Equal("Kiwi Traders Ltd", confirm.MerchantName);
             Assert.Equal("Cape Crafts CC", confirm.FromAccountName);

@@ -140,6 +140,11 @@ namespace Ellalia.Tests
             Assert.Equal(AppResource.Error_Amount_Required, sale.AmountError);
             TestPhone.OnMain(() => sale.Amount = "10000.01");
             Assert.StartsWith("The amount cannot be more than", sale.AmountError);
+            // Confirmed anyway, the server refuses it: an alert and no QR code.
+            var alerts = Acr.UserDialogs.UserDialogs.Shown.Count;
+            TestPhone.Tap(page, "update");
+            TestPhone.WaitFor(() => Acr.UserDialogs.UserDialogs.Shown.Skip(alerts).Any(d => d.Message == AppResource.Error_Other));
+            Assert.False(sale.IsQrCodeAvailable);
 
             TestPhone.OnMain(() => sale.Amount = "5");
             TestPhone.Tap(page, "update");
