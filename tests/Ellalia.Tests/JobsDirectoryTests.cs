@@ -6,8 +6,6 @@ using Ellalia.Mobile.AppXF.Enums;
 using Ellalia.Mobile.AppXF.Resources;
 using Ellalia.Mobile.AppXF.ViewModels;
 using Ellalia.Mobile.Droid.Activities;
-using MvvmCross;
-using MvvmCross.Navigation;
 using Stormlion.PhotoBrowser;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -53,6 +51,10 @@ namespace Ellalia.Tests
             return (TestPhone.PageOf(top), TestPhone.ViewModelOf<DirectoryDetailViewModel>(top));
         }
 
+        // The category names the listing's screen shows.
+        private static string[] ShownCategories(Page page) => TestPhone.OnMain(() =>
+            TestPhone.Find<StackLayout>(page, s => BindableLayout.GetItemsSource(s) != null).Children.Select(l => ((Label)l).Text).ToArray());
+
         [Fact]
         public void Job18_BrowseTheDirectoryByCategory()
         {
@@ -86,12 +88,18 @@ namespace Ellalia.Tests
         public void Job19_SearchByWhatAndWhereWithPlaceSuggestions()
         {
             var directory = OpenDirectory();
-            TestPhone.OnMain(() => directory.Vm.LocationSearchText = "well");
+            TestPhone.OnMain(() => directory.Vm.WhatSearch = "bistro");
+            TestPhone.OnMain(() => directory.Vm.LocationSearchText = "Wel");
             TestPhone.WaitFor(() => directory.Vm.LocationsSuggestionList.Any(s => s.DisplayName == "Wellington"));
             Assert.True(directory.Vm.RefreshSearch);
 
-            TestPhone.OnMain(() => directory.Vm.WhatSearch = "bistro");
-            TestPhone.OnMain(() => directory.Vm.LocationSearchText = "Wellington");
+            // The user taps "Wellington" in the suggestions under the where field.
+            TestPhone.OnMain(() =>
+            {
+                var suggestions = TestPhone.Find<ListView>(directory.Page, l => l.ItemsSource == directory.Vm.LocationsSuggestionList);
+                return suggestions.SelectedItem = directory.Vm.LocationsSuggestionList.First(s => s.DisplayName == "Wellington");
+            });
+            Assert.Equal("Wellington", directory.Vm.LocationSearchText);
             TestPhone.Tap(directory.Page, "search");
             var list = TestPhone.ViewModelOf<DirectoryListingListViewModel>(TestPhone.WaitForTop<DirectoryListingListActivity>());
             TestPhone.WaitFor(() => !list.LoadedListings);
@@ -159,8 +167,7 @@ namespace Ellalia.Tests
         public void Job23_NearMeOnALiveMap()
         {
             PhoneAt(-36.85, 174.76);
-            TestPhone.SignIn();
-            Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<NearMeViewModel>();
+            TestPhone.Tap(OpenDirectory().Page, "nearMe");
             var page = TestPhone.PageOf(TestPhone.WaitForTop<NearMeActivity>());
             var nearMe = (NearMeViewModel)page.BindingContext;
             var map = TestPhone.Find<CustomMap>(page, m => true);
@@ -200,11 +207,17 @@ namespace Ellalia.Tests
             Assert.Equal("KIWI TRADERS", detail.Vm.ShopName);
             Assert.Equal("3-0", detail.Vm.EndingIndexString);
 
+            Assert.Equal(new[] { "Printing" }, ShownCategories(detail.Page));
+
+            // Each stepped-to listing shows its own categories and contact, or none.
             TestPhone.Tap(detail.Page, "nextListing");
             Assert.Equal("PONSONBY CAFE", detail.Vm.ShopName);
             Assert.Equal("0-1", detail.Vm.StartingIndexString);
+            Assert.Equal(new[] { "Cafes" }, ShownCategories(detail.Page));
+            Assert.Null(detail.Vm.ContactName);
             TestPhone.Tap(detail.Page, "previousListing");
             Assert.Equal("KIWI TRADERS", detail.Vm.ShopName);
+            Assert.Equal($"{AppResource.Common_Contact} Anna Smith".ToUpper(), detail.Vm.ContactName);
 
             var image = (TapGestureRecognizer)TestPhone.Find<Image>(detail.Page, i => i.GestureRecognizers.Count > 0).GestureRecognizers[0];
             TestPhone.OnMain(() => { image.Command.Execute(image.CommandParameter); return true; });

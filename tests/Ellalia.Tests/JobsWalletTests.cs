@@ -76,7 +76,13 @@ namespace Ellalia.Tests
             TestPhone.Tap(page, "middle");
             TestPhone.WaitFor(() => Browser.OpenedUrls.LastOrDefault()?.StartsWith(UrlConstants.MarketplaceeVoucherUrl + "/?_d=") == true);
             TestPhone.Tap(page, "right");
-            TestPhone.WaitForTop<DirectoriesMapActivity>();
+
+            // On the map, a voucher pin's window opens that merchant's voucher details.
+            var map = TestPhone.Find<Xamarin.Forms.Maps.Map>(TestPhone.PageOf(TestPhone.WaitForTop<DirectoriesMapActivity>()), _ => true);
+            TestPhone.WaitFor(() => map.Pins.Any(p => p.Label == "Wellington Bistro"));
+            TestPhone.OnMain(() => map.Pins.First(p => p.Label == "Wellington Bistro").SendInfoWindowClick());
+            var details = TestPhone.ViewModelOf<VoucherDetailsViewModel>(TestPhone.WaitForTop<VoucherDetailsActivity>());
+            Assert.Equal("Wellington Bistro", details.CurrentMerchantCredit.MerchantName);
         }
     
         [Fact]

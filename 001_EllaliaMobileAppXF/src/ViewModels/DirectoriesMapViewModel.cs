@@ -151,6 +151,13 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
         public async void GoToDirectoryDetailsPage(string mapReferenceId)
         {
+            // A voucher pin carries its merchant's id and opens the voucher details.
+            var merchantCredit = _directoryParams.MerchantCredits?.FirstOrDefault(x => x.Id == mapReferenceId);
+            if (merchantCredit != null)
+            {
+                ShowMerchantCredit(merchantCredit);
+                return;
+            }
             if (_directoryParams.DirectoryListings == null) return;
             var listing = _directoryParams.DirectoryListings.FirstOrDefault(x => x.ReferenceId == mapReferenceId);
             // The entry with account number "RefineSearch" gets no details page.

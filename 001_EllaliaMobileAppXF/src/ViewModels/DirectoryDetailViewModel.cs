@@ -67,15 +67,19 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             ShopName = Listing?.AccountName.ToUpper();
             PreviewUrl = Uri.EscapeUriString(Listing?.Address ?? string.Empty);
             ImageUrl = Listing.DisplayAdImage;
+            RaisePropertyChanged(() => MemberCategoriesList);
 
-            // When the contact name is empty, ContactName is left as it was, so the previous
-            // listing's contact can still show after stepping.
+            // A listing with no contact name shows none.
             if (Listing?.ContactName.Length > 0)
             {
                 // The word "Contact" is removed from the stored name because the localized prefix
                 // already stands in front of it.
                 ContactName = AppResource.Common_Contact + " " + Listing?.ContactName.Replace("Contact", "");
                 ContactName = ContactName.ToUpper();
+            }
+            else
+            {
+                ContactName = null;
             }
         }
 

@@ -266,6 +266,9 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 case "favourites":
                     ShowFavourites();
                     break;
+                case "nearMe":
+                    NavigationService.Navigate<NearMeViewModel>();
+                    break;
                 default:
                     base.MainMenuButtonPressed(code);
                     break;
