@@ -26,10 +26,16 @@ namespace Ellalia.Tests
             return transaction;
         }
 
-        // Dashboard "pay": the scanner screen, its camera running once the page has appeared.
+        // Dashboard "pay": the scanner screen.
         private static ZXingScannerView OpenScanner(Activity dashboard)
         {
             TestPhone.Tap(TestPhone.PageOf(dashboard), "pay");
+            return ScannerRunning();
+        }
+
+        // The scanner screen on top, its camera running once the page has appeared.
+        private static ZXingScannerView ScannerRunning()
+        {
             var scanner = TestPhone.Find<ZXingScannerView>(TestPhone.PageOf(TestPhone.WaitForTop<PayMemberActivity>()), v => true);
             TestPhone.WaitFor(() => scanner.IsScanning);
             return scanner;
@@ -46,8 +52,7 @@ namespace Ellalia.Tests
         private static void BackToScanner()
         {
             TestPhone.Tap(TestPhone.PageOf(Application.TopActivity), "back");
-            var scanner = TestPhone.Find<ZXingScannerView>(TestPhone.PageOf(TestPhone.WaitForTop<PayMemberActivity>()), v => true);
-            TestPhone.WaitFor(() => scanner.IsScanning);
+            ScannerRunning();
         }
 
         // Back from the pay screens to the dashboard.

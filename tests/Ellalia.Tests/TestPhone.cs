@@ -118,9 +118,10 @@ namespace Ellalia.Tests
         /// </summary>
         internal static bool CanTap(Element root, string code) => OnMain(() =>
         {
-            Element shown = ButtonOf(root, code);
+            var button = ButtonOf(root, code);
+            Element shown = button;
             while (shown is VisualElement { IsVisible: true }) shown = shown.Parent;
-            return shown is not VisualElement && ButtonOf(root, code).IsEnabled;
+            return shown is not VisualElement && button.IsEnabled;
         });
 
         private static Button ButtonOf(Element root, string code)
