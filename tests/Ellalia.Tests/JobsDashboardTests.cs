@@ -50,11 +50,12 @@ namespace Ellalia.Tests
             TestPhone.Tap(page.SlideMenu, "sideMenuTrigger");
             Assert.False(page.SlideMenu.IsShown);
 
-            // A language change elsewhere rebuilds the tiles and the menu.
+            // A language change elsewhere rebuilds the tiles, with the balance fetched again, and the menu.
             var tiles = dashboard.Promotions;
             var menu = dashboard.SideMenuList;
             TestPhone.OnMain(() => { Mvx.IoCProvider.Resolve<IMvxMessenger>().Publish(new DashboardMessage(this)); return true; });
             TestPhone.WaitFor(() => dashboard.Promotions != tiles && dashboard.SideMenuList != menu);
+            TestPhone.WaitFor(() => dashboard.Promotions[1].SubTitle == NzBalance);
         }
 
         [Fact]

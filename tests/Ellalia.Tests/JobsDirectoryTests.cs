@@ -173,13 +173,22 @@ namespace Ellalia.Tests
             var map = TestPhone.Find<CustomMap>(page, m => true);
             TestPhone.WaitFor(() => nearMe.BannerText == AppResource.SearchForListings);
 
+            // With a second number the member picks one to dial; Cancel dials nothing.
+            var cafe = TestPhone.Server.State.Seed.Listings.First(l => l.Name == "Ponsonby Cafe");
+            cafe.OtherPhone = "09 777 7777";
             TestPhone.OnMain(() => nearMe.SearchText = "cafe");
             TestPhone.WaitFor(() => map.Pins.Any(p => p.Label == "Ponsonby Cafe"));
             TestPhone.OnMain(() => map.Pins.First(p => p.Label == "Ponsonby Cafe").SendMarkerClick());
             Assert.True(nearMe.ShowInfoScreen);
             Assert.Equal("Coffee and brunch.", nearMe.Description);
+            var dialed = PhoneDialer.DialedNumbers.Count;
+            UserDialogs.NextActionSheetAnswer = AppResource.Common_Cancel;
             TestPhone.Tap(page, "callPhone");
-            TestPhone.WaitFor(() => PhoneDialer.DialedNumbers.LastOrDefault() == "093333333");
+            UserDialogs.NextActionSheetAnswer = "097777777";
+            TestPhone.Tap(page, "callPhone");
+            TestPhone.WaitFor(() => PhoneDialer.DialedNumbers.LastOrDefault() == "097777777");
+            Assert.Equal(dialed + 1, PhoneDialer.DialedNumbers.Count);
+            cafe.OtherPhone = null;
             TestPhone.Tap(page, "closeInfo");
             Assert.False(nearMe.ShowInfoScreen);
             TestPhone.Tap(page, "currentLocation");

@@ -3,6 +3,7 @@ using System.Linq;
 using Acr.UserDialogs;
 using Ellalia.Mobile.AppXF.Enums;
 using Ellalia.Mobile.AppXF.Helpers;
+using Ellalia.Mobile.AppXF.Models;
 using Ellalia.Mobile.AppXF.Resources;
 using Ellalia.Mobile.AppXF.Services;
 using Ellalia.Mobile.AppXF.ViewModels;
@@ -20,12 +21,18 @@ namespace Ellalia.Tests
         public void MyStatementListsTheMonthsAndShowsThePickedMonthsStatement()
         {
             var dashboard = TestPhone.SignIn();
+            // A list cached in this month a year ago is stale: the newest twelve months are fetched.
+            var database = Mvx.IoCProvider.Resolve<IDatabaseService>();
+            database.RecreateTable<InvoiceSeriesData>();
+            database.Insert(new InvoiceSeriesData { InvoiceSeriesId = 1, DisplayName = "last year", DisplayNameThai = "last year", IsCurrent = true });
+            Settings.InvoicesLastRequestDate = DateTime.Now.AddYears(-1);
 
             TestPhone.PickSideMenu(dashboard, m => m.Code == CodeEnum.myStatement);
 
             var page = TestPhone.PageOf(TestPhone.WaitForTop<MyStatementActivity>());
             var statement = (MyStatementViewModel)page.BindingContext;
             TestPhone.WaitFor(() => statement.MonthYearList?.Count == 24);
+            Assert.Equal(DateTime.Now.ToString("yyyyMM", System.Globalization.CultureInfo.InvariantCulture), statement.MonthYearList.Single(m => m.IsCurrent).SeriesName);
             TestPhone.OnMain(() => TestPhone.Find<Picker>(page, _ => true).SelectedIndex = 1);
             TestPhone.WaitFor(() => statement.StatementHtml != null);
             Assert.Contains("Kiwi Traders Ltd (100001640001)", statement.StatementHtml);

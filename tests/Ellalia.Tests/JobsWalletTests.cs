@@ -108,11 +108,13 @@ namespace Ellalia.Tests
             TestPhone.WaitFor(() => Browser.OpenedUrls.LastOrDefault() == "https://market.ellalia.test/p/mc1");
             TestPhone.Tap(page, "back");
 
-            // Wellington Bistro has no contact: no call or email button to tap.
+            // Wellington Bistro has no contact: its balance, but no call or email button to tap.
             var wallet = TestPhone.ViewModelOf<VouchersViewModel>(TestPhone.WaitForTop<VouchersActivity>());
             TestPhone.OnMain(() => { wallet.GoToDetailsCommand.Execute(wallet.WalletList[1]); return true; });
             page = TestPhone.PageOf(TestPhone.WaitForTop<VoucherDetailsActivity>());
-            Assert.Equal("Wellington Bistro", ((VoucherDetailsViewModel)page.BindingContext).CurrentMerchantCredit.MerchantName);
+            details = (VoucherDetailsViewModel)page.BindingContext;
+            Assert.Equal("Wellington Bistro", details.CurrentMerchantCredit.MerchantName);
+            Assert.Equal(Money(Voucher("mc2").Balance), details.CurrentBalanceFormatted);
             Assert.False(TestPhone.CanTap(page, "callPhone") || TestPhone.CanTap(page, "email"));
         }
 
@@ -165,6 +167,11 @@ namespace Ellalia.Tests
             TestPhone.Tap(page, "confirmRedeem");
             TestPhone.WaitFor(() => details.ShowRedemptionFailedView);
             Assert.False(details.ShowRedemptionSuccessView);
+            // The refusal is the popup's title, formatted, and shown only there.
+            Assert.Equal(details.RedemptionFailedDescription, details.PopupTitleHeader);
+            Assert.DoesNotContain("{0}", details.PopupTitleHeader);
+            var title = TestPhone.OnMain(() => TestPhone.Find<Xamarin.Forms.Label>(page, l => l.Text == details.PopupTitleHeader));
+            Assert.Null(TestPhone.OnMain(() => TestPhone.Find<Xamarin.Forms.Label>(page, l => l.Text == title.Text && l != title)));
             Assert.Equal(balance, Voucher("mc1").Balance);
         }
 

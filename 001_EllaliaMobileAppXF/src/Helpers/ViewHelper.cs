@@ -60,8 +60,8 @@ namespace Ellalia.Mobile.AppXF.Helpers
         public static async void RaiseMakeCall(string[] numbers)
         {
             var number = await AlertService.ActionSheetAsync($"{AppResource.Call_CallNow}?", AppResource.Common_Cancel, null, null, numbers);
-            // An empty or whitespace choice dials nothing.
-            if (string.IsNullOrWhiteSpace(number)) return;
+            // An empty choice or Cancel dials nothing.
+            if (string.IsNullOrWhiteSpace(number) || number.Equals(AppResource.Common_Cancel)) return;
 
             try
             {

@@ -23,11 +23,10 @@ namespace Ellalia.Mobile.AppXF.Services
 
         public async Task<List<InvoiceSeriesData>> GetInvoiceSeries(int numberOfMonths = 24)
         {
-            // The cache is refreshed whenever the calendar month differs from the last request.
-            // Only the month is compared, so a request from the same month a year earlier still
-            // counts as current.
+            // The cache is refreshed whenever the calendar month and year differ from the last
+            // request.
             var recreateInvoicesTable = Settings.InvoicesLastRequestDate == DateTime.MinValue ||
-                                        !(DateTime.Now.Month == Settings.InvoicesLastRequestDate.Month);
+                                        !(DateTime.Now.Month == Settings.InvoicesLastRequestDate.Month && DateTime.Now.Year == Settings.InvoicesLastRequestDate.Year);
 
             List<InvoiceSeriesData> invoiceSeries;
 

@@ -171,9 +171,9 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             // The menu and tiles are built anew, not patched, so their captions pick up the
             // current language.
             CreateSideMenu();
-            // This replaces Promotions, so the balance shown on the showAccount tile goes back to
-            // empty until UpdateQuickBalance runs again.
+            // This replaces Promotions, so the balance on the showAccount tile is fetched again.
             SetPromotionsOrder();
+            Task.Run(() => UpdateQuickBalance());
             RaisePropertyChanged(nameof(MenuText));
             RaisePropertyChanged(nameof(CloseText));
             RaisePropertyChanged(nameof(OptionsText));

@@ -351,7 +351,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             }
             else if (ShowRedemptionFailedView)
             {
-                PopupTitleHeader = Resources.AppResource.WalletDetails_RedemptionFailedText;
+                PopupTitleHeader = RedemptionFailedDescription;
                 ShowConfirmRedeemView = false;
                 ShowProcessingRedemptionView = false;
                 ShowRedemptionSuccessView = false;
@@ -425,8 +425,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
         /// <summary>
         /// Also refreshes the contact fields and the formatted balance. With no MerchantContact,
-        /// all four are set to null, including CurrentBalanceFormatted, even when CreditInfo is
-        /// present.
+        /// the three contact fields are set to null; the balance comes from CreditInfo either way.
         /// </summary>
         public MerchantCredit CurrentMerchantCredit
         {
@@ -440,16 +439,15 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                     ContactName = value.MerchantContact.ContactName;
                     ContactNumber = value.MerchantContact.ContactNumber;
                     Email = value.MerchantContact.Email;
-
-                    CurrentBalanceFormatted = value.CreditInfo?.CurrentBalanceFormatted;
                 }
                 else
                 {
                     ContactName = null;
                     ContactNumber = null;
                     Email = null;
-                    CurrentBalanceFormatted = null;
                 }
+
+                CurrentBalanceFormatted = value?.CreditInfo?.CurrentBalanceFormatted;
             }
         }
 
