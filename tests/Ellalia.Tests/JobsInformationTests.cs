@@ -21,7 +21,7 @@ namespace Ellalia.Tests
         public void MyStatementListsTheMonthsAndShowsThePickedMonthsStatement()
         {
             var dashboard = TestPhone.SignIn();
-            // A list cached in this month a year ago is stale: the newest twelve months are fetched.
+            // A list cached in this month a year ago is stale: the months are fetched anew, this one current.
             var database = Mvx.IoCProvider.Resolve<IDatabaseService>();
             database.RecreateTable<InvoiceSeriesData>();
             database.Insert(new InvoiceSeriesData { InvoiceSeriesId = 1, DisplayName = "last year", DisplayNameThai = "last year", IsCurrent = true });
