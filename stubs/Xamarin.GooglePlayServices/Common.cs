@@ -38,6 +38,10 @@ namespace Android.Gms.Common.Apis
         {
         }
 
+        public void Disconnect()
+        {
+        }
+
         public class Builder
         {
             public Builder(Context context)

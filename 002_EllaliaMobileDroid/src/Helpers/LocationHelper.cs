@@ -42,6 +42,9 @@ namespace Ellalia.Mobile.Droid.Helpers
                     var result = await LocationServices.SettingsApi.CheckLocationSettingsAsync(googleApiClient,
                     builder.Build());
 
+                    // The client is only needed for this check, so it lets go of the activity.
+                    googleApiClient.Disconnect();
+
                     if (result.Status.StatusCode == LocationSettingsStatusCodes.ResolutionRequired)
                     {
                         result.Status.StartResolutionForResult(activity, 0);

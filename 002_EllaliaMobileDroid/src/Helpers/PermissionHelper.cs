@@ -26,8 +26,8 @@ namespace Ellalia.Mobile.Droid.Helpers
 
         public static Activity Activity => Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
         /// <summary>
-        /// Before Android M, permissions are granted at install, so this starts as true there. Once
-        /// true, it is never reset, even for a different request.
+        /// Before Android M, permissions are granted at install, so this starts as true there. A
+        /// true value is checked again against each request's own permissions.
         /// </summary>
         private static bool permissionGranted { get; set; } = Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.M;
         public static int PermissionRequestId { get; set; } = 0;
@@ -49,12 +49,9 @@ namespace Ellalia.Mobile.Droid.Helpers
             PermissionList = permissionsList;
             PermissionRequestId = (int)requestId;
 
-            // The first registration per request id wins, and later actions and toast texts for
-            // the same id are ignored.
-            if (!RequestActions.ContainsKey(PermissionRequestId))
-            {
-                RequestActions.Add((int)PermissionRequestId, new Tuple<Action, string, string>(serviceAction, toastError, toastGranted));
-            }
+            // The latest registration per request id wins, so its action and toast texts are the
+            // ones used when the answer arrives.
+            RequestActions[PermissionRequestId] = new Tuple<Action, string, string>(serviceAction, toastError, toastGranted);
 
             // An empty list returns the cached flag and never invokes the action.
             if (PermissionList.Count == 0)
@@ -62,7 +59,7 @@ namespace Ellalia.Mobile.Droid.Helpers
                 return permissionGranted;
             }
 
-            if (!permissionGranted)
+            if (!permissionGranted || !CheckAllPermissions())
             {
                 permissionGranted = CheckAllPermissions();
 

@@ -224,10 +224,12 @@ namespace Ellalia.Mobile.Droid.Services
 
         public GeoPoint GetLocation()
         {
-            if (Location != null)
+            // Read once, as another thread may clear the fix between the check and the copy.
+            var location = Location;
+            if (location != null)
             {
                 // Returns a copy, so callers cannot change the stored fix.
-                return new GeoPoint(Location.Latitude, Location.Longitude);
+                return new GeoPoint(location.Latitude, location.Longitude);
             }
             else
             {
