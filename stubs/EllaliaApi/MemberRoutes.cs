@@ -88,19 +88,28 @@ namespace EllaliaApi
                 var a = c.Me().Agreement;
                 return new { Content = s.Seed.Agreement, a.IsAccountSignee, a.HasSigned, a.HasAccountSigneeSigned };
             });
-            // Answers the JSON string "" on success, which the app reads as accepted.
+            // Answers a JSON string on success, as the referral route does; a member without
+            // bRewards can neither sign nor refer (403).
             api.MapGet("/Agreements/{type}/add", (HttpContext c, string type) =>
             {
+                if (!c.Me().BPointsEnabled)
+                {
+                    return Results.StatusCode(403);
+                }
                 var a = c.Me().Agreement;
                 lock (s.Gate)
                 {
                     a.HasSigned = true;
                     a.HasAccountSigneeSigned |= a.IsAccountSignee;
                 }
-                return Results.Json("");
+                return Results.Json("Agreement added");
             });
             api.MapPost("/MemberReferral", async (HttpContext c) =>
             {
+                if (!c.Me().BPointsEnabled)
+                {
+                    return Results.StatusCode(403);
+                }
                 s.Record("Referral", c.Me(), await c.Request.Body());
                 return Results.Json("Referral received");
             });

@@ -41,9 +41,7 @@ namespace ZXing.Net.Mobile.Forms
             BindableProperty.Create(nameof(Options), typeof(MobileBarcodeScanningOptions), typeof(ZXingScannerView));
 
         public static readonly BindableProperty IsScanningProperty =
-            BindableProperty.Create(nameof(IsScanning), typeof(bool), typeof(ZXingScannerView), false,
-                // Starting the camera starts its analysis again.
-                propertyChanged: (view, _, scanning) => { if ((bool)scanning) ((ZXingScannerView)view).IsAnalyzing = true; });
+            BindableProperty.Create(nameof(IsScanning), typeof(bool), typeof(ZXingScannerView), false);
 
         public static readonly BindableProperty IsAnalyzingProperty =
             BindableProperty.Create(nameof(IsAnalyzing), typeof(bool), typeof(ZXingScannerView), true, BindingMode.TwoWay);

@@ -63,6 +63,8 @@ namespace Ellalia.Tests
             InitializeApp();
             Assert.Equal(0, Mvx.IoCProvider.Resolve<IDatabaseService>().Count<VELLELORLanguage>());
             ImportDataHelper.ImportInitialData();
+            // Every seeded country shows the time with its seconds and AM/PM mark.
+            Assert.All(Mvx.IoCProvider.Resolve<IDatabaseService>().GetAll<VELLELORCountry>(), c => Assert.Equal("hh:mm:ss a", c.DefaultTimeFormat));
         }
 
         [Fact]

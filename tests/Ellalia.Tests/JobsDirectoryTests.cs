@@ -60,8 +60,17 @@ namespace Ellalia.Tests
         {
             PhoneAt(-36.85, 174.76);
             var directory = OpenDirectory();
-            TestPhone.WaitFor(() => directory.Vm.TopCategories?.Count == 4);
-            Assert.Equal(new[] { "FOOD & DRINK", "SERVICES", "HOME & GARDEN", AppResource.Common_Travel.ToUpper() }, directory.Vm.TopCategories.Select(c => c.DisplayName));
+            TestPhone.WaitFor(() => directory.Vm.TopCategories?.Count == 5);
+            Assert.Equal(new[] { "FOOD & DRINK", "SERVICES", "HOME & GARDEN", "HEALTH & BEAUTY", AppResource.Common_Travel.ToUpper() }, directory.Vm.TopCategories.Select(c => c.DisplayName));
+
+            // A category without subcategories lists none, also when its search is cleared.
+            TestPhone.OnMain(() => directory.Vm.SelectedCategory = directory.Vm.TopCategories[3]);
+            var top = TestPhone.WaitForTop<DirectorySubcategoryListActivity>();
+            var empty = TestPhone.ViewModelOf<DirectorySubcategoryListViewModel>(top);
+            TestPhone.OnMain(() => empty.CategorySearchText = "");
+            Assert.Null(empty.CategoriesList);
+            TestPhone.Tap(TestPhone.PageOf(top), "back");
+            TestPhone.WaitForTop<DirectoryMainCategoryListActivity>();
 
             TestPhone.OnMain(() => directory.Vm.SelectedCategory = directory.Vm.TopCategories[0]);
             var subPage = TestPhone.PageOf(TestPhone.WaitForTop<DirectorySubcategoryListActivity>());
@@ -193,6 +202,10 @@ namespace Ellalia.Tests
             Assert.False(nearMe.ShowInfoScreen);
             TestPhone.Tap(page, "currentLocation");
             Assert.Equal(-36.85, map.VisibleRegion.Center.Latitude);
+            // The member moves on: the next search puts their pin where they are now.
+            PhoneAt(-36.86, 174.77);
+            TestPhone.OnMain(() => nearMe.SearchText = "caf");
+            TestPhone.WaitFor(() => TestPhone.OnMain(() => map.Pins.OfType<CustomPin>().Single(p => p.IsCurrentLocation).Position.Latitude == -36.86));
             TestPhone.Tap(page, "clear");
             Assert.Equal("", nearMe.SearchText);
 

@@ -89,7 +89,9 @@ namespace Ellalia.Tests
             var confirm = TestPhone.ViewModelOf<PaymentConfirmViewModel>(top);
             TestPhone.WaitFor(() => confirm.ShowAcceptCheckBox);
             TestPhone.OnMain(() => confirm.Accepted = true);
-            TestPhone.Tap(TestPhone.PageOf(top), "pay");
+            // The tap turns Confirm off at once, so the payment can't be sent twice while it is on its way.
+            var pay = TestPhone.Find<Xamarin.Forms.Button>(TestPhone.PageOf(top), b => b.CommandParameter as string == "pay");
+            Assert.False(TestPhone.OnMain(() => { ((Xamarin.Forms.IButtonController)pay).SendClicked(); return pay.IsEnabled; }));
             TestPhone.WaitFor(() => confirm.ShowCompletedTick || confirm.ErrorMessage != "");
             return (top, confirm);
         }
@@ -109,6 +111,11 @@ namespace Ellalia.Tests
             // Back on the scanner, from the payment or from manual entry, it reads the next code.
             BackToScanner();
             confirm = Scan(scanner, "qrp|1|BQ1001|x|x|x|Harbour Cafe");
+            TestPhone.WaitFor(() => confirm.ShowAcceptCheckBox);
+            Assert.Equal("Harbour Cafe Pty Ltd", confirm.MerchantName);
+            // A shorter code keeps the parts it has.
+            BackToScanner();
+            confirm = Scan(scanner, "qrp|1|BQ1001");
             TestPhone.WaitFor(() => confirm.ShowAcceptCheckBox);
             Assert.Equal("Harbour Cafe Pty Ltd", confirm.MerchantName);
             BackToScanner();
@@ -262,6 +269,13 @@ namespace Ellalia.Tests
             var paid = Add(new Transaction { Type = TxType.ProcessSale, Status = TxStatus.Completed, Merchant = TestPhone.Member("au@ellalia.test"), Customer = TestPhone.Member("nz@ellalia.test"), Amount = 1 });
             confirm = Scan(OpenScanner(dashboard), $"BCQR|bc1.0|{paid.Id}|NZD|1|{paid.Merchant.AccountNumber}|X");
             TestPhone.WaitFor(() => confirm.PleaseConfirmText == AppResource.PayConfirm_TransactionNotCreated.ToUpper());
+            BackToDashboard();
+            // A code for no amount can only be paid in trade.
+            lock (Server.Gate)
+                Server.Seed.Externals.Add(new External { ExternalId = "BQ0", Merchant = "100002610001", Amount = 0 });
+            confirm = Scan(OpenScanner(dashboard), "qrp|1|BQ0|x|x|x|Harbour Cafe");
+            TestPhone.WaitFor(() => confirm.HeaderTitle == AppResource.PayConfirm_BannerTradeOnly);
+            Assert.Equal(AppResource.PayConfirm_TradeOnlyMessage.ToUpper(), confirm.PleaseConfirmText);
             BackToDashboard();
             confirm = PayManually(dashboard, "100001640001", "Kiwi Traders Ltd", "900").Confirm;
             Assert.Equal(AppResource.PaymentCompleted_Failed, confirm.PleaseConfirmText);

@@ -43,6 +43,22 @@ namespace Ellalia.Tests
             TestPhone.Tap(page, "rewards");
         }
 
+        // The NZ member's bRewards switched off on the server while the action runs: the server
+        // refuses the agreement and referrals.
+        private static void Refusing(System.Action action)
+        {
+            var member = TestPhone.Member("nz@ellalia.test");
+            member.BPointsEnabled = false;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                member.BPointsEnabled = true;
+            }
+        }
+
         private static (Activity Top, BRewardsSubmitViewModel Form) OpenReferral(string leadType)
         {
             var (top, _) = OpenRewards(true);
@@ -76,6 +92,13 @@ namespace Ellalia.Tests
             }
 
             TestPhone.OnMain(() => rewards.IsTermsAndAgreementsChecked = true);
+            // A signature the server refuses is alerted and leaves the screen locked.
+            Refusing(() =>
+            {
+                TestPhone.Tap(page, "continue");
+                TestPhone.WaitFor(() => UserDialogs.Shown.LastOrDefault()?.Message == AppResource.Error_Other);
+                Assert.True(rewards.EarnRedeemActivityButtonsPadlocked);
+            });
             TestPhone.Tap(page, "continue");
             TestPhone.WaitFor(() => TestPhone.CanTap(page, "earnIcon") && TestPhone.CanTap(page, "redeemIcon") && TestPhone.CanTap(page, "activitiesIcon"));
             Assert.True(rewards.EarnAndRedeemActivityButtonsUnlocked);
@@ -106,9 +129,16 @@ namespace Ellalia.Tests
             // The user taps the "Retail" row.
             TestPhone.OnMain(() => TestPhone.Find<CollectionView>(Dialog.Current, _ => true).SelectedItem = "Retail");
             TestPhone.WaitFor(() => form.TheirIndustry == "Retail");
+            // A referral the server refuses is alerted and shows no success.
+            Refusing(() =>
+            {
+                TestPhone.Tap(page, "submit");
+                TestPhone.WaitFor(() => UserDialogs.Shown.LastOrDefault()?.Message == AppResource.Error_Other);
+                Assert.False(form.ShowSuccessView);
+            });
             TestPhone.Tap(page, "submit");
 
-            Assert.True(form.ShowSuccessView);
+            TestPhone.WaitFor(() => form.ShowSuccessView);
             TestPhone.WaitFor(() => Server.Records.Any(r => r.Kind == "Referral" && r.Body["Prospect"]?["BusinessName"]?.ToString() == "Kauri Joinery"));
             var body = Server.Records.Last(r => r.Kind == "Referral").Body;
             Assert.Equal("Retail", body["Prospect"]["Industry"].ToString());

@@ -108,11 +108,21 @@ namespace Ellalia.Tests
             TestPhone.WaitFor(() => Browser.OpenedUrls.LastOrDefault() == "https://market.ellalia.test/p/mc1");
             TestPhone.Tap(page, "back");
 
-            // Wellington Bistro has no contact: its balance, but no call or email button to tap.
+            // Wellington Bistro has no contact: its balance, but no call or email button to tap. Its
+            // description ends with a stray closing link tag, which is dropped.
             var wallet = TestPhone.ViewModelOf<VouchersViewModel>(TestPhone.WaitForTop<VouchersActivity>());
-            TestPhone.OnMain(() => { wallet.GoToDetailsCommand.Execute(wallet.WalletList[1]); return true; });
-            page = TestPhone.PageOf(TestPhone.WaitForTop<VoucherDetailsActivity>());
-            details = (VoucherDetailsViewModel)page.BindingContext;
+            Voucher("mc2").FullDescription = "Three courses.</a>";
+            try
+            {
+                TestPhone.OnMain(() => { wallet.GoToDetailsCommand.Execute(wallet.WalletList[1]); return true; });
+                page = TestPhone.PageOf(TestPhone.WaitForTop<VoucherDetailsActivity>());
+                details = (VoucherDetailsViewModel)page.BindingContext;
+                TestPhone.WaitFor(() => details.FullDescription == "Three courses.");
+            }
+            finally
+            {
+                Voucher("mc2").FullDescription = "Three courses.";
+            }
             Assert.Equal("Wellington Bistro", details.CurrentMerchantCredit.MerchantName);
             Assert.Equal(Money(Voucher("mc2").Balance), details.CurrentBalanceFormatted);
             Assert.False(TestPhone.CanTap(page, "callPhone") || TestPhone.CanTap(page, "email"));

@@ -54,7 +54,7 @@ namespace Ellalia.Mobile.AppXF.Helpers
         }
 
         //"Australia", "New Zealand", "South Africa", "Thailand", "Cyprus", "United Arab Emirates", "UK"
-        private static VELLELORCountry GetVELLELORCountry(int countryId, int saleLimit, string countryName, string defaultDateFormat = "dd MMM yyyy", string defaultTimeFormat = "hh:mm: ss a")
+        private static VELLELORCountry GetVELLELORCountry(int countryId, int saleLimit, string countryName, string defaultDateFormat = "dd MMM yyyy", string defaultTimeFormat = "hh:mm:ss a")
         {
             // Every seeded country gets the same featured offer fee of 5.95.
             var featuredOfferFee = System.Convert.ToDecimal("5.9500");

@@ -133,7 +133,8 @@ namespace Ellalia.Mobile.AppXF.Helpers
             var theta = destLon - originLon;
             double dist = Math.Sin(Deg2Rad(destLat)) * Math.Sin(Deg2Rad(originLat)) + Math.Cos(Deg2Rad(destLat)) * Math.Cos(Deg2Rad(originLat)) * Math.Cos(Deg2Rad(theta));
 
-            dist = Math.Acos(dist);
+            // Rounding can put the cosine of the same point just above 1, where Acos has no value.
+            dist = Math.Acos(Math.Min(dist, 1));
             dist = dist / Math.PI * 180.0;
             dist = dist * 60 * 1.1515;
             switch (unit)

@@ -100,8 +100,8 @@ namespace Ellalia.Mobile.AppXF.Pages
 
                 indicatorContainer.Margin = indicatorMargin;
                 menuContainer.Margin = menuMargin;
-                // Each binding change adds another grid to indicatorContainer; earlier children
-                // stay in place.
+                // Each binding change replaces the grid in indicatorContainer.
+                indicatorContainer.Children.Clear();
                 indicatorContainer.Children.Add(menuContainer);
 
                 // Removing before adding keeps one subscription when the same view model is bound

@@ -61,9 +61,15 @@ namespace Ellalia.Mobile.AppXF.Services
                 Text = text,
             });
 
-            await reusableLoading.StartAsync(action);
-            // Not reached if action throws, so the loader is then left undisposed.
-            reusableLoading.Dispose();
+            // Disposed even if action throws.
+            try
+            {
+                await reusableLoading.StartAsync(action);
+            }
+            finally
+            {
+                reusableLoading.Dispose();
+            }
         }
 
         public void HideLoading()

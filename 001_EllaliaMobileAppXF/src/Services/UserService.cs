@@ -73,8 +73,7 @@ namespace Ellalia.Mobile.AppXF.Services
 
         /// <summary>
         /// Returns the cached account unless refresh is set. A null result becomes NotRegistered
-        /// and a service fault becomes Restricted; any other network error is swallowed and the
-        /// empty Account is returned.
+        /// and a service fault becomes Restricted; any other network error reaches the caller.
         /// </summary>
         public async Task<Account> GetAccount(bool refresh)
         {
@@ -107,6 +106,9 @@ namespace Ellalia.Mobile.AppXF.Services
                 {
                     throw new WebServiceAccountException(e.Response.Message, AccountStatus.Restricted);
                 }
+
+                // Any other failure reaches the caller rather than an empty account.
+                throw;
             }
 
             return details;

@@ -620,7 +620,7 @@ namespace Ellalia.Mobile.AppXF.Services
                 IsAuthorized = agreementResponse.IsAuthorized
             };
             if (agreementResponse.Content != null)
-                apiResponse.Content = string.IsNullOrWhiteSpace(agreementResponse.Content);
+                apiResponse.Content = string.IsNullOrWhiteSpace(agreementResponse.ErrorMessage);
 
             return apiResponse;
         }
@@ -663,8 +663,9 @@ namespace Ellalia.Mobile.AppXF.Services
         public async Task<ApiResponseMessage<List<InvoiceSeries>>> GetInvoiceSeries(int numberOfMonths, string languageCode = null)
         {
             // Builds a one-off client rather than the cached one so this call can carry its own
-            // Accept-Language.
-            var invoiceApi = RestService.For<IWebApi>(GetHttpClient(UrlConstants.MyBcBaseUrl, languageCode), new RefitSettings(new NewtonsoftJsonContentSerializer()));
+            // Accept-Language; it is disposed with its handler once the call ends.
+            using var invoiceClient = GetHttpClient(UrlConstants.MyBcBaseUrl, languageCode);
+            var invoiceApi = RestService.For<IWebApi>(invoiceClient, new RefitSettings(new NewtonsoftJsonContentSerializer()));
             return await GetResponseAsync<List<InvoiceSeries>>(invoiceApi.GetInvoiceSeries(numberOfMonths));
 		}
 

@@ -363,10 +363,8 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                                 AppResource.IWillIntroduceToManagerInPerson :
                                     AppResource.IWillIntroduceToManagerByEmail);
 
-                        // Success is shown before the referral is sent. RunBackgroundServiceCall
-                        // is async void, so a failed send never reaches this screen and the form
-                        // stays marked as successful.
-                        ShowSuccessView = true;
+                        // The success view shows once the server has taken the referral; a failed
+                        // send is alerted and leaves the form as it was.
                         RunBackgroundServiceCall(leadNote);
                     }
                     break;
@@ -400,7 +398,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
         {
             // A single contact and a suburb-only address are sent. The referrer is taken from the
             // signed-in account's card details.
-            await bRewardsService.AddReferral(new MemberReferralDto()
+            ShowSuccessView = await bRewardsService.AddReferral(new MemberReferralDto()
             {
                 LeadType = earnBPointsType,
                 Referrer = new ReferrerDto()
@@ -429,6 +427,8 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                     }
                 }
             });
+            if (!ShowSuccessView)
+                AlertService.Alert(AppResource.Error_Other);
         }
     }
 }

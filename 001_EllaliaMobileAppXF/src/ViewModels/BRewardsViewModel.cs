@@ -142,10 +142,14 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             {
                 case "continue":
                     {
-                        // The result is not checked. The local flags are set to signed regardless,
-                        // so the screen unlocks even if the service call did not record the
-                        // agreement.
+                        // The local flags are set to signed only once the server has recorded the
+                        // agreement; a failure is alerted and the screen stays locked.
                         var isAgreementAccepted = await bRewardsService.AddAgreement();
+                        if (!isAgreementAccepted)
+                        {
+                            AlertService.Alert(AppResource.Error_Other);
+                            break;
+                        }
                         // Both flags are set so that IsAgreementAccepted returns true for signees
                         // and non-signees alike before the flags are recomputed.
                         AgreementDto.HasSigned = true;

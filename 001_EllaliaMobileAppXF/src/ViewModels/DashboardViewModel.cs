@@ -247,14 +247,15 @@ namespace Ellalia.Mobile.AppXF.ViewModels
         }
 
         /// <summary>
-        /// The saved app language setting, when it has a value, overrides the language passed in.
+        /// The saved app language setting, when it has a value, overrides the language passed in,
+        /// except for the default language of the fallback reload.
         /// </summary>
         private  Task UpdateCategories(Language language)
         {
             return Task.Run(async () =>
                                 {
                                     var languageSetting = UserSettingsService.GetSetting(SettingsTypeEnum.AppLanguage);
-                                    if (languageSetting != null && !string.IsNullOrWhiteSpace(languageSetting.Value))
+                                    if (language != ResourceProvider.DefaultLanguage && languageSetting != null && !string.IsNullOrWhiteSpace(languageSetting.Value))
                                     {
                                         var lang = languageSetting.Value;
                                         if (lang != null)
@@ -265,31 +266,34 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                                     try
                                     {
                                         // If this throws, categories stays an empty list and the
-                                        // fallback below runs after the retry prompt.
+                                        // fallback below runs when the user picks Retry.
                                         categories = await CategoryService.GetAllCategories(language);
                                         
                                     }
                                     catch (Exception e)
                                     {
                                         Debug.WriteLine(e.Message);
-                                        // The user's answer is not read; both Retry and Cancel
-                                        // fall through to the same fallback.
+                                        // Cancel keeps the categories already stored and skips the
+                                        // fallback.
                                         var result = await AlertService.ConfirmAsync(AppResource.Error_DirectoryCategoryUpdate, null, AppResource.Common_Retry, AppResource.Common_Cancel);
+                                        if (!result)
+                                        {
+                                            _hasLoadedDirectoryCategories = true;
+                                            return;
+                                        }
                                     }
 
                                     // An empty result, whether from a failure or a language with
                                     // no categories, is never written to the database and triggers
-                                    // a reload in the default language.
+                                    // one reload in the default language.
                                     if (categories.Any())
                                     {
                                         CategoryService.UpdateCategoriesDB(categories);
                                     }
-                                    else
+                                    else if (language != ResourceProvider.DefaultLanguage)
                                     {
-                                        // Recursive call. The saved language setting is read again
-                                        // at the top and overrides DefaultLanguage, so this branch
-                                        // can call itself again while lookups keep returning
-                                        // empty.
+                                        // Recursive call, once: the default language is not
+                                        // overridden by the saved setting and not reloaded again.
                                         await UpdateCategories(ResourceProvider.DefaultLanguage);
                                     }
 
@@ -769,9 +773,8 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
                     ShowSideMenuTrigger++;
                     // Disposed before logout so the rebuild handler cannot run against cleared
-                    // account details. Selecting logout a second time would fail here because the
-                    // token is already null.
-                    _refreshPageToken.Dispose();
+                    // account details; a second logout finds it already gone.
+                    _refreshPageToken?.Dispose();
                     _refreshPageToken = null;
                     await GoToLogout(this);
                     break;

@@ -95,9 +95,9 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                     }
                     catch (Exception ex)
                     {
-                        // A failure while building directory pins is swallowed, and the map then
+                        // A failure while building directory pins is alerted, and the map then
                         // shows an empty pin list.
-                        var message = ex.Message;
+                        HandleException(ex, AppResource.Error_Other, error => AlertService.Alert(error));
                     }
                     break;
                 case MapPinTypes.Listing:

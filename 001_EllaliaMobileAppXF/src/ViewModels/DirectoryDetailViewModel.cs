@@ -224,8 +224,8 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             {
                 string selectedUrl = (await AlertService.ActionSheetAsync(AppResource.SelectWebsite, AppResource.Common_Cancel, null, null, webUrls))?.Trim();
                 // The cancel button comes back as its own label, so it is recognised by comparing
-                // with the same localized text.
-                if(!selectedUrl.Equals(AppResource.Common_Cancel))
+                // with the same localized text; a sheet dismissed without a choice gives null.
+                if(selectedUrl != null && !selectedUrl.Equals(AppResource.Common_Cancel))
                     ViewHelper.RaiseShowUrl(selectedUrl, true);
             }
             else

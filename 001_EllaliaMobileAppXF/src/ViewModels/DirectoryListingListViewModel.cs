@@ -118,13 +118,13 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
         private void BuildListing(List<DirectoryListing> listings)
         {
-            // With no device position the origin starts as a new GeoPoint. With UseSearchOrigin
-            // set, its coordinates come from the search origin.
-            var origin = _location ?? new GeoPoint();
+            // A copy of the device position, or a new GeoPoint without one. With UseSearchOrigin
+            // set, its coordinates come from the search origin, so the device position stays.
+            var origin = _location != null ? new GeoPoint(_location.Latitude, _location.Longitude) : new GeoPoint();
             if (DirectoryService.UseSearchOrigin)
             {
-                origin.Latitude = DirectoryService.SearchOrigin?.Latitude ?? _location.Latitude;
-                origin.Longitude = DirectoryService.SearchOrigin?.Longitude ?? _location.Longitude;
+                origin.Latitude = DirectoryService.SearchOrigin?.Latitude ?? origin.Latitude;
+                origin.Longitude = DirectoryService.SearchOrigin?.Longitude ?? origin.Longitude;
             }
 
             if (listings == null) listings = new List<DirectoryListing>();

@@ -80,15 +80,16 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             // task ends.
             Task.Run(() =>
             {
-                TopCategories = CategoryService.GetCategoriesDB(0);
+                // Built in full before it is published, so the view sees one finished list.
+                var topCategories = CategoryService.GetCategoriesDB(0);
                 CategoriesSuggestionList = CategoryService.GetCategoriesDB("");
 
                 // The travel entry, CategoryId -1, is added only when there are fewer than 12 top
                 // categories. CategorySelected opens the booking link for it instead of
                 // navigating.
-                if (TopCategories.Count < 12)
+                if (topCategories.Count < 12)
                 {
-                    TopCategories.Add(new VELLELORCategory
+                    topCategories.Add(new VELLELORCategory
                     {
                         CategoryId = -1,
                         DisplayName = Resources.AppResource.Common_Travel,
@@ -102,7 +103,8 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
                 // Names are upper-cased in place, so SearchWhatText built from a category is
                 // upper-case too.
-                TopCategories.ForEach(p => p.DisplayName = p.DisplayName.ToUpper());
+                topCategories.ForEach(p => p.DisplayName = p.DisplayName.ToUpper());
+                TopCategories = topCategories;
             });
             return base.Initialize();
         }
@@ -191,15 +193,20 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 // wait not superseded within 500 ms completes.
                 Interlocked.Exchange(ref throttleCts, new CancellationTokenSource()).Cancel();
                 // OnlyOnRanToCompletion skips the lookup after cancellation. It runs on the
-                // captured context, so the collection changes on that context. The cancellation
-                // exception is swallowed below.
+                // captured context, so the collection changes on that context. Unwrap awaits the
+                // lookup itself; the cancellation exception is swallowed below and a failed
+                // lookup is alerted.
                 await Task.Delay(TimeSpan.FromMilliseconds(500), throttleCts.Token)
                           .ContinueWith(async task =>  
                           {  
                               await SetWhereList();
-                          }, CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
+                          }, CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
             }
-            catch { }
+            catch (OperationCanceledException) { }
+            catch (Exception e)
+            {
+                HandleException(e, Resources.AppResource.Error_Other, error => AlertService.Alert(error));
+            }
         }
 
         private async void WhereTextChanged()

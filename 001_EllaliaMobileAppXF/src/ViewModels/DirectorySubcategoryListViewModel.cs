@@ -158,8 +158,9 @@ namespace Ellalia.Mobile.AppXF.ViewModels
         {
             if (string.IsNullOrWhiteSpace(query))
             {
-                // A copy is handed out so the view never holds the cached full list itself.
-                CategoriesList = _allCategories.ToList();
+                // A copy is handed out so the view never holds the cached full list itself; a
+                // category without children has no list.
+                CategoriesList = _allCategories?.ToList();
             }
             else
             {

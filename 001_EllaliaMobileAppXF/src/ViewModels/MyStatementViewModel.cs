@@ -56,11 +56,15 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                     // SeriesName must start with a four-digit year followed by the month digits,
                     // e.g. "202403" gives year 2024 and month 3; anything else makes int.Parse
                     // throw.
+                    var requestedMonthYear = SelectedMonthYear;
                     int year = int.Parse(SelectedMonthYear.SeriesName.Substring(0, 4));
                     int month = int.Parse(SelectedMonthYear.SeriesName.Substring(4));
                     ShowPlaceholder = false;
                     IsLoadingStatement = true;
                     string invoiceStatement = await MyStatementService.GetInvoiceStatement(year, month);
+                    // The reply for a period no longer selected is dropped; the newer request
+                    // shows its own and ends the loading.
+                    if (requestedMonthYear != SelectedMonthYear) return;
                     if (!string.IsNullOrWhiteSpace(invoiceStatement))
                     {
                         // The statement link to the directory search is removed so the embedded

@@ -348,10 +348,10 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             string[] webUrls = WebUrl.Split(separator, StringSplitOptions.RemoveEmptyEntries);
             if (webUrls?.Length > 1)
             {
-                string selectedUrl = (await AlertService.ActionSheetAsync(AppResource.SelectWebsite, AppResource.Common_Cancel, null, null, webUrls)).Trim();
+                string selectedUrl = (await AlertService.ActionSheetAsync(AppResource.SelectWebsite, AppResource.Common_Cancel, null, null, webUrls))?.Trim();
                 // The action sheet returns the cancel caption as its result, so it is compared
-                // against that text.
-                if (!selectedUrl.Equals(AppResource.Common_Cancel))
+                // against that text; a sheet dismissed without a choice gives null.
+                if (selectedUrl != null && !selectedUrl.Equals(AppResource.Common_Cancel))
                     ViewHelper.RaiseShowUrl(selectedUrl, true);
             }
             else
@@ -408,15 +408,20 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 // last input within 500 ms triggers a query.
                 Interlocked.Exchange(ref throttleCts, new CancellationTokenSource()).Cancel();
                 // The continuation runs only if the delay completed uncancelled, and on the
-                // captured UI context because it updates bound collections.
+                // captured UI context because it updates bound collections. Unwrap awaits the
+                // query itself, so a failed one is alerted; a cancelled wait is swallowed.
                 await Task.Delay(TimeSpan.FromMilliseconds(500), throttleCts.Token)
                     .ContinueWith(
                         async task => await SetDefaultListings(),
                         CancellationToken.None,
                         TaskContinuationOptions.OnlyOnRanToCompletion,
-                        TaskScheduler.FromCurrentSynchronizationContext());
+                        TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
             }
-            catch { }
+            catch (OperationCanceledException) { }
+            catch (Exception e)
+            {
+                HandleException(e, AppResource.Error_Other, error => AlertService.Alert(error));
+            }
         }
 
         private async void SearchChanged()

@@ -109,7 +109,10 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 // Offices are sorted by state and then name, so GroupBy below yields groups in
                 // state order with names ordered inside each.
                 List<EllaliaOfficesDto> tempOffices = (await OfficeService.GetBrokerages(countryId))?.OrderBy(x => x.State).ThenBy(x => x.Name).ToList();
-                foreach (EllaliaOfficesDto office in tempOffices)
+                // The reply for a country no longer selected is dropped; the pending request of
+                // the selected one fills the list and ends the loading.
+                if (countryId != SelectedCountry?.CountryId) return;
+                foreach (EllaliaOfficesDto office in tempOffices ?? new List<EllaliaOfficesDto>())
                 {
                     // State codes are mapped to full names case-insensitively; unknown codes fall
                     // back to the code itself upper-cased, and an empty heading falls back to the

@@ -19,7 +19,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
         /// </summary>
         protected override void LanguageChanged(string vmName)
         {
-            HeaderTitle = AppResource.SaleView_BannerTitle;
+            HeaderTitle = AppResource.PayScan_BannerTitle;
             LeftImageHeader = Images.bag;
 
             CheckBoxEnabled = true;

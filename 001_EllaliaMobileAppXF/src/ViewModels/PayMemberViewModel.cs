@@ -40,6 +40,16 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             CheckPermission();
         }
 
+        /// <summary>
+        /// A read code or manual entry switches analysis off, so it is switched on again each time
+        /// the scanner screen comes back.
+        /// </summary>
+        public override void ViewAppearing()
+        {
+            base.ViewAppearing();
+            IsAnalyzing = true;
+        }
+
         protected override void LanguageChanged(string vmName)
         {
             HeaderTitle = AppResource.PayScan_BannerTitle;

@@ -175,9 +175,8 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 }
                 else
                 {
-                    // ValidateMerchant is async void and is not awaited, so the catch below does
-                    // not receive its exceptions.
-                    ValidateMerchant();
+                    // Awaited, so the catch below also receives a failed or empty validation.
+                    await ValidateMerchant();
                 }
             }
             catch (Exception e)
@@ -198,8 +197,8 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
             if (string.IsNullOrEmpty(_transaction.MerchantAccountName) || _transaction.Amount == decimal.Zero)
             {
-                // ErrorMessage must be non-null here, because ToLower is called on it.
-                if (_transaction.ErrorMessage.ToLower() == TransactionErrorQrCodeScanned)
+                // A transaction without an error message is shown as trade-only.
+                if (_transaction.ErrorMessage?.ToLower() == TransactionErrorQrCodeScanned)
                 {
                     PleaseConfirmText = AppResource.PayConfirm_TransactionNotCreated.ToUpper();
                     MerchantHeading = AppResource.PayConfirm_TransactionNotCreatedAction;
@@ -236,7 +235,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
         /// entered. The order is: validate the merchant, show the details, create the transaction,
         /// then enable acceptance if creation succeeded.
         /// </summary>
-        private async void ValidateMerchant()
+        private async Task ValidateMerchant()
         {
             var merchant = await TransactionService.ValidateMerchant(new GBTransaction
             {
@@ -326,15 +325,17 @@ namespace Ellalia.Mobile.AppXF.ViewModels
         }
 
         /// <summary>
-        /// The checkbox is hidden before the server call so the same transaction cannot be paid
-        /// twice while the request is in flight. The reply replaces _transaction, and the customer
-        /// fields are then filled locally so the notification screen has the full record.
+        /// The checkbox is hidden and unticked, which disables Confirm, before the server call so
+        /// the same transaction cannot be paid twice while the request is in flight. The reply
+        /// replaces _transaction, and the customer fields are then filled locally so the
+        /// notification screen has the full record.
         /// </summary>
-        private async void PayMember()
+        private async Task PayMember()
         {
             PleaseConfirmText = AppResource.Common_Processing.ToUpper();
 
             ShowAcceptCheckBox = false;
+            Accepted = false;
             _transaction = await TransactionService.PayOnlineTransaction(new CurrentOnlineTransactionDto { TransactionId = _transaction.TransactionId });
 
             // A null reply leaves the screen showing "processing" with no checkbox and no error
@@ -384,13 +385,8 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                         MemberName = _paymentParams.AccountName
                     });
 
-                    // A null save result returns early. The tick then never appears, the clock is
-                    // not stopped, and the manual-entry screen is not cleared.
-                    if (addedAddressBookEntry == null)
-                        return;
-
-                    // An Id of 0 means the entry was not stored.
-                    if (addedAddressBookEntry.Id != default(int))
+                    // A null result or an Id of 0 means the entry was not stored.
+                    if (addedAddressBookEntry != null && addedAddressBookEntry.Id != default(int))
                     {
                         StatusMessage = AppResource.PayConfirm_AddressBookUpdated.ToUpper();
                     }
@@ -424,7 +420,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             }
         }
 
-        public override void MainMenuButtonPressed(string code)
+        public override async void MainMenuButtonPressed(string code)
         {
             switch (code)
             {
@@ -436,9 +432,8 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 case "pay":
                     try
                     {
-                        // PayMember is async void, so this catch only sees exceptions thrown
-                        // before its first await.
-                        PayMember();
+                        // Awaited, so this catch also sees a failure after the server call.
+                        await PayMember();
                     }
                     catch(Exception e)
                     {
@@ -610,10 +605,16 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                     break;
 
                 case "qrp":
-                    // Unlike the "bcqr" case, the "qrp" case has no catch, so a code with fewer
-                    // than 7 parts throws IndexOutOfRangeException here.
-                    BucqiTransactionId = qrParts[2];
-                    AccountName = qrParts[6];
+                    // As in the "bcqr" case, a code with too few parts keeps what it has.
+                    try
+                    {
+                        BucqiTransactionId = qrParts[2];
+                        AccountName = qrParts[6];
+                    }
+                    catch (Exception)
+                    {
+                        // ignored
+                    }
                     break;
 
                 case "http://test.bucqi.com/we?":

@@ -155,9 +155,9 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 if (_transactionInfo != null)
                 {
                     // Pipe-separated QR payload: prefix, version tag, transaction id, currency,
-                    // amount, account number and upper-cased account name. The amount uses
-                    // decimal's default ToString, so 12.5m appears as "12.5".
-                    TempQrCode = $"BCQR|bc1.0|{_transactionInfo.TransactionId}|{AccountDetails.CurrencyCode}|{amt}|{AccountDetails.AccountNumber}|{AccountDetails.AccountName.ToUpper()}";
+                    // amount, account number and upper-cased account name. The amount is written
+                    // in the invariant culture, so 12.5m appears as "12.5" on every phone.
+                    TempQrCode = $"BCQR|bc1.0|{_transactionInfo.TransactionId}|{AccountDetails.CurrencyCode}|{amt.ToString(System.Globalization.CultureInfo.InvariantCulture)}|{AccountDetails.AccountNumber}|{AccountDetails.AccountName.ToUpper()}";
 
                     // A new token source is made only when none exists or the old one was
                     // cancelled; editing the amount cancels it, so a re-confirmed amount gets a
@@ -259,9 +259,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             {
                 while (!_checkTransactionStatusToken.IsCancellationRequested)
                 {
-                    // Awaiting ContinueWith with an async lambda awaits only the outer task, which
-                    // finishes at the lambda's first await. The next delay can therefore start
-                    // before the lookup ends, and each turn overwrites _transactionInfo.
+                    // Unwrap awaits the lookup itself, so the next delay starts only after it ends.
                     await Task.Delay(TimeSpan.FromSeconds(PollingDuration)).ContinueWith(async arg =>
                     {
                         try
@@ -296,7 +294,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                                 _updateDateTimeTimer.Stop();
                                 break;
                         }
-                    });
+                    }).Unwrap();
                 }
             }, _checkTransactionStatusToken);
         }

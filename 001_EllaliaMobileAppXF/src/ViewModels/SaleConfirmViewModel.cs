@@ -125,10 +125,9 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                     MemberHeading = AppResource.CreatingTransaction.ToUpper();
                     AmountHeading = AppResource.SaleConfirm_Heading2.ToUpper();
                     MemberName = _saleParams.AccountName;
-                    // Formatted from the empty transaction made in the constructor, so its trade
-                    // symbol and currency code are whatever a new OnlineTransactionInfo holds, not
-                    // the sale's.
-                    PaymentAmount = ViewHelper.FormatTradeCurrency(Convert.ToDecimal(_saleParams.Amount), true, _transaction.CurrencyTradeSymbol, _transaction.CurrencyCode);
+                    // Formatted with the sale's trade symbol and currency code, as no transaction
+                    // exists yet.
+                    PaymentAmount = ViewHelper.FormatTradeCurrency(Convert.ToDecimal(_saleParams.Amount), true, _saleParams.TradeSymbol, _saleParams.CurrencyCode);
 
                     var transDetails = new ManualTransactionIntent
                     {
@@ -180,7 +179,9 @@ namespace Ellalia.Mobile.AppXF.ViewModels
         {
             PleaseConfirmText = AppResource.Common_Processing.ToUpper();
 
+            // Unticking disables Confirm, so a second tap cannot complete the sale twice.
             ShowAcceptCheckBox = false;
+            Accepted = false;
             try
             {
                 // The returned completion replaces the created transaction, so later email fields
@@ -204,9 +205,8 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                     AuthorizationHeading = AppResource.AuthorizationNumber.ToUpper();
                     AuthorizationCode = _transaction.AuthNumber == null ? "" : _transaction.AuthNumber.ToString();
 
-                    // The save runs only after the sale has completed. A null save result returns
-                    // early, before the tick, the clock stop, Email enabling and the manual-entry
-                    // clear message.
+                    // The save runs only after the sale has completed. Its result changes only the
+                    // status text.
                     if (_saleParams.SaveToAddressBook)
                     {
                         StatusMessage = AppResource.PayConfirm_AddingToAddressBook.ToUpper();
@@ -216,10 +216,9 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                             MemberName = _saleParams.AccountName
                         };
                         var addedAddressBookEntry = await AddressBookService.SaveToAddressBook(newAddressBookEntry);
-                        if (addedAddressBookEntry == null) return;
 
-                        // An Id of 0 means the entry was not stored.
-                        if (addedAddressBookEntry.Id != 0)
+                        // A null result or an Id of 0 means the entry was not stored.
+                        if (addedAddressBookEntry != null && addedAddressBookEntry.Id != 0)
                         {
                             StatusMessage = AppResource.PayConfirm_AddressBookUpdated.ToUpper();
                         }

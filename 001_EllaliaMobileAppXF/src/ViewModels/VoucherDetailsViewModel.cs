@@ -221,12 +221,15 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                     }
                 case "callPhone":
                     {
-                        ViewHelper.RaiseMakeCall(CurrentMerchantCredit.MerchantContact.ContactName, CurrentMerchantCredit.MerchantContact.ContactNumber);
+                        // A merchant without a contact has no number to call or address to write to.
+                        if (CurrentMerchantCredit.MerchantContact != null)
+                            ViewHelper.RaiseMakeCall(CurrentMerchantCredit.MerchantContact.ContactName, CurrentMerchantCredit.MerchantContact.ContactNumber);
                         break;
                     }
                 case "email":
                     {
-                        ViewHelper.RaiseSendEmail(CurrentMerchantCredit.MerchantContact.Email);
+                        if (CurrentMerchantCredit.MerchantContact != null)
+                            ViewHelper.RaiseSendEmail(CurrentMerchantCredit.MerchantContact.Email);
                         break;
                     }
                 // This case only checks the amount and alerts when it is 0 or less. A valid amount
@@ -379,7 +382,8 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
             // Only the first opening anchor tag is cut out, while every closing "</a>" is removed.
             // For example, "Visit <a href='x'>our site</a> today" becomes "Visit our site today".
-            // A second link would keep its opening tag.
+            // A second link would keep its opening tag, and a text without one keeps all but the
+            // closing tags.
             if (returnValue.Contains("</a>"))
             {
                 var linkStart = returnValue.IndexOf("<a");
@@ -392,7 +396,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 {
                     returnValue = returnValue.Substring(linkEnd + 1);
                 }
-                else
+                else if (linkStart > 0)
                     returnValue = returnValue.Substring(0, linkStart) + returnValue.Substring(linkEnd + 1);
 
                 returnValue = returnValue.Replace("</a>", string.Empty);

@@ -39,8 +39,15 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
         private async void RequestMerchantTransactions(string merchantId)
         {
-            // An exception here is not caught, and IsLoadingList then stays true.
-            MerchantTransactions = await MerchantCreditService.GetMerchantTransactions(merchantId);
+            // A failed fetch is shown as an error, and loading ends either way.
+            try
+            {
+                MerchantTransactions = await MerchantCreditService.GetMerchantTransactions(merchantId);
+            }
+            catch (Exception e)
+            {
+                HandleException(e, AppResource.Error_Other);
+            }
             IsLoadingList = false;
         }
 

@@ -226,7 +226,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                             {
                                 // Outlet distances are in kilometres, as ViewHelper.GetDistance
                                 // returns them for 'K'; a merchant's Distance is its nearest outlet.
-                                foreach (OutletLocation outlet in merchant.OutletLocations)
+                                foreach (OutletLocation outlet in merchant.OutletLocations ?? new List<OutletLocation>())
                                 {
                                     outlet.Distance = ViewHelper.GetDistance(outlet.Lat, outlet.Lon, _location.Latitude, _location.Longitude, 'K');
                                 }
@@ -326,7 +326,15 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
             if (merchantCredit.CreditInfo == null)
             {
-                MerchantCredit merchant = await MerchantCreditService.GetMerchantAccount(merchantCredit.Id);
+                MerchantCredit merchant = null;
+                try
+                {
+                    merchant = await MerchantCreditService.GetMerchantAccount(merchantCredit.Id);
+                }
+                catch (Exception e)
+                {
+                    HandleException(e, AppResource.Error_Other);
+                }
 
                 // cache value in temp wallet list
                 if (merchant != null && !_tempWalletList.Contains(merchant))

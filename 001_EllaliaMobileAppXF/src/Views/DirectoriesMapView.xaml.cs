@@ -43,6 +43,8 @@ namespace Ellalia.Mobile.AppXF.Views
             if (_vm?.PinList != null)
             {
                 var PinList = _vm.PinList;
+                // The map shows this list alone, so the pins of an earlier list go first.
+                mapView.Pins.Clear();
                 // An empty list leaves the map region as it was, and PinList[0] below is never
                 // read.
                 if (PinList.Count <= 0) return;

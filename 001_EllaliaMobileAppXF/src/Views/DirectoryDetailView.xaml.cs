@@ -25,9 +25,10 @@ namespace Ellalia.Mobile.AppXF.Views
 			base.OnBindingContextChanged();
 			if (BindingContext is DirectoryDetailViewModel vm)
 			{
+				// Unsubscribing from the view model bound before keeps one handler, whether the
+				// same view model is bound again or another one.
+				if (_vm != null) _vm.PropertyChanged -= _vm_PropertyChanged;
 				_vm = vm;
-				// The handler is attached on every binding change and never detached here, so
-				// rebinding the same view model adds another subscription.
 				_vm.PropertyChanged += _vm_PropertyChanged;
 			}
 		}

@@ -65,16 +65,17 @@ namespace Ellalia.Mobile.AppXF.Views
                 IsCurrentLocation = true
             };
 
-            // A new pin object is built on each call, so duplicates are checked by Identifier in
-            // Pins. CustomPins.Contains uses CustomPin equality instead.
-            if (!ContainsMapPins(pin))
-                mapView.Pins.Add(pin);
+            // A new pin object is built on each call, so the pin of an earlier position is found by
+            // Identifier in Pins and replaced. CustomPins.Remove uses CustomPin equality instead.
+            if (ContainsMapPins(pin))
+                mapView.Pins.Remove(mapView.Pins.First(p => ((CustomPin)p).Identifier == pin.Identifier));
+            mapView.Pins.Add(pin);
 
             if (mapView.CustomPins == null)
                 mapView.CustomPins = new System.Collections.Generic.List<Controls.CustomPin>();
 
-            if (!mapView.CustomPins.Contains(pin))
-                mapView.CustomPins.Add(pin);
+            mapView.CustomPins.Remove(pin);
+            mapView.CustomPins.Add(pin);
 
             // The camera snaps to the user only on the first known position; later position
             // updates add the pin but leave the map where the user moved it.

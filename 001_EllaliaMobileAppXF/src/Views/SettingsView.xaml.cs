@@ -21,8 +21,9 @@ namespace Ellalia.Mobile.AppXF.Views
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
-            // Captured only once, so later context changes keep the first view model.
-            if (bindingVM == null) bindingVM = BindingContext as SettingsViewModel;
+            // A new context replaces the view model, whose changes then stop reaching the pickers.
+            if (bindingVM != null) bindingVM.PropertyChanged -= BindingVM_PropertyChanged;
+            bindingVM = BindingContext as SettingsViewModel;
             if (bindingVM != null)
             {
                 // Seeds both pickers from the view model before changes start flowing in.

@@ -22,9 +22,10 @@ namespace Ellalia.Mobile.AppXF.Views
 
             if (BindingContext is VoucherDetailsViewModel vm)
             {
+                // Unsubscribing from the view model bound before keeps one handler, whether the
+                // same view model is bound again or another one.
+                if (_vm != null) _vm.PropertyChanged -= _vm_PropertyChanged;
                 _vm = vm;
-                // Unlike the other views, there is no unsubscribe first, so binding the same view
-                // model again runs this handler twice per change.
                 _vm.PropertyChanged += _vm_PropertyChanged;
             }
         }
@@ -37,9 +38,9 @@ namespace Ellalia.Mobile.AppXF.Views
             {
                 if (!string.IsNullOrWhiteSpace(_vm.VoucherImageUrl))
                 {
-                    // The browser is built once with the first image URL and merchant name; later
-                    // changes to either are not picked up.
-                    if (photoBrowser == null)
+                    // The browser is built again when the image URL or merchant name has changed
+                    // since it was built.
+                    if (photoBrowser?.Photos[0].URL != _vm.VoucherImageUrl || photoBrowser.Photos[0].Title != _vm.CurrentMerchantCredit.MerchantName)
                     {
                         photoBrowser = new PhotoBrowser
                         {
