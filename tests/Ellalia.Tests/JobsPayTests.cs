@@ -90,7 +90,7 @@ namespace Ellalia.Tests
             TestPhone.WaitFor(() => confirm.ShowAcceptCheckBox);
             TestPhone.OnMain(() => confirm.Accepted = true);
             // The tap turns Confirm off at once, so the payment can't be sent twice while it is on its way.
-            var pay = TestPhone.Find<Xamarin.Forms.Button>(TestPhone.PageOf(top), b => b.CommandParameter as string == "pay");
+            var pay = TestPhone.ButtonOf(TestPhone.PageOf(top), "pay");
             Assert.False(TestPhone.OnMain(() => { ((Xamarin.Forms.IButtonController)pay).SendClicked(); return pay.IsEnabled; }));
             TestPhone.WaitFor(() => confirm.ShowCompletedTick || confirm.ErrorMessage != "");
             return (top, confirm);

@@ -124,7 +124,7 @@ namespace Ellalia.Tests
             return shown is not VisualElement && button.IsEnabled;
         });
 
-        private static Button ButtonOf(Element root, string code)
+        internal static Button ButtonOf(Element root, string code)
         {
             var button = Find<Button>(root, b => b.CommandParameter as string == code);
             Assert.True(button != null, $"no button for '{code}'");
