@@ -30,7 +30,7 @@ namespace Ellalia.Mobile.Droid.Activities
 
             var rootAppX = new FeatureNotAvailablePage();
 
-            Android.Support.V4.App.Fragment supportFragment = ((Xamarin.Forms.ContentPage)rootAppX).CreateSupportFragment(this);
+            Android.Support.V4.App.Fragment supportFragment = rootAppX.CreateSupportFragment(this);
 
             SupportFragmentManager.BeginTransaction().Replace(Resource.Id.frame_container, supportFragment).Commit();
 

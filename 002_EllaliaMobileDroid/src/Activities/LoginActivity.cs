@@ -54,14 +54,14 @@ namespace Ellalia.Mobile.Droid.Activities
 
             // The Forms page is wrapped as a support fragment so it can sit in the native frame
             // container.
-            Android.Support.V4.App.Fragment supportFragment = ((Xamarin.Forms.ContentPage)rootAppX).CreateSupportFragment((Context)this);
+            Android.Support.V4.App.Fragment supportFragment = rootAppX.CreateSupportFragment(this);
 
             this.SupportFragmentManager.BeginTransaction().Replace(Resource.Id.frame_container, supportFragment).Commit();
 
             var set = this.CreateBindingSet<LoginActivity, LoginViewModel>();
             // The page's BindingContext is bound to the whole view model, so the Forms page sees
             // the MvvmCross view model created for this activity.
-            set.Bind<LoginPage>((LoginPage)rootAppX).For((System.Linq.Expressions.Expression<Func<LoginPage, object>>)(v => v.BindingContext)).To((System.Linq.Expressions.Expression<Func<LoginViewModel, object>>)(vm => vm));
+            set.Bind(rootAppX).For(v => v.BindingContext).To(vm => vm);
             set.Apply();
 
             _tabActivityManager = new CustomTabsActivityManager(this);
