@@ -22,14 +22,14 @@ namespace Ellalia.Mobile.Droid.Activities
             // contentFrameLayout.
             SetContentView(Resource.Layout.FrameLayout);
 
-            var directoriesPage = new AboutAppPage();
-            var fragmentDirectories = directoriesPage.CreateSupportFragment(this);
+            var aboutAppPage = new AboutAppPage();
+            var aboutAppFragment = aboutAppPage.CreateSupportFragment(this);
 
-            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.contentFrameLayout, fragmentDirectories).Commit();
+            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.contentFrameLayout, aboutAppFragment).Commit();
 
             var set = this.CreateBindingSet<AboutAppActivity, AboutAppViewModel>();
             // The page's BindingContext is set to the view model as a whole.
-            set.Bind(directoriesPage)
+            set.Bind(aboutAppPage)
                 .For(v => v.BindingContext)
                 .To(vm => vm);
             set.Apply();

@@ -21,15 +21,15 @@ namespace Ellalia.Mobile.Droid.Activities
             // SetContentView must precede the Replace, which needs contentFrameLayout to exist.
             SetContentView(Resource.Layout.FrameLayout);
 
-            var directoriesPage = new AccountDetailPage();
-            var fragmentDirectories = directoriesPage.CreateSupportFragment(this);
+            var accountDetailPage = new AccountDetailPage();
+            var accountDetailFragment = accountDetailPage.CreateSupportFragment(this);
 
-            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.contentFrameLayout, fragmentDirectories).Commit();
+            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.contentFrameLayout, accountDetailFragment).Commit();
 
             var set = this.CreateBindingSet<AccountDetailActivity, AccountDetailViewModel>();
             // This binds the view model itself to the page's BindingContext, so page bindings
             // resolve against it.
-            set.Bind(directoriesPage)
+            set.Bind(accountDetailPage)
                 .For(v => v.BindingContext)
                 .To(vm => vm);
             set.Apply();

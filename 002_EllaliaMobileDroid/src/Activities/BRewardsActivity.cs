@@ -20,12 +20,12 @@ namespace Ellalia.Mobile.Droid.Activities
         {
             base.OnCreate(bundle);
             this.SetContentView(Resource.Layout.FrameLayout);
-            var BRewardsPage = new BRewardsPage();
-            var BRewardsFragment = BRewardsPage.CreateSupportFragment(this);
-            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.content_frame, BRewardsFragment).Commit();
+            var bRewardsPage = new BRewardsPage();
+            var bRewardsFragment = bRewardsPage.CreateSupportFragment(this);
+            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.content_frame, bRewardsFragment).Commit();
 
             var bindingSet = this.CreateBindingSet<BRewardsActivity, BRewardsViewModel>();
-            bindingSet.Bind(BRewardsPage).For(v => v.BindingContext).To(vm => vm);
+            bindingSet.Bind(bRewardsPage).For(v => v.BindingContext).To(vm => vm);
             bindingSet.Apply();
         }
 

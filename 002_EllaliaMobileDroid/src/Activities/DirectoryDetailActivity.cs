@@ -23,9 +23,9 @@ namespace Ellalia.Mobile.Droid.Activities
             SetContentView(Resource.Layout.FrameLayout);
 
             var directoryDetailPage = new DirectoryDetailPage();
-            var fragmentDirectories = directoryDetailPage.CreateSupportFragment(this);
+            var directoryDetailFragment = directoryDetailPage.CreateSupportFragment(this);
 
-            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.contentFrameLayout, fragmentDirectories).Commit();
+            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.contentFrameLayout, directoryDetailFragment).Commit();
 
             var set = this.CreateBindingSet<DirectoryDetailActivity, DirectoryDetailViewModel>();
             // The view model itself becomes the page's BindingContext.

@@ -21,14 +21,14 @@ namespace Ellalia.Mobile.Droid.Activities
             // The layout must be inflated first so the fragment has contentFrameLayout to go into.
             SetContentView(Resource.Layout.FrameLayout);
 
-            var directoriesPage = new EducationListPage();
-            var fragmentDirectories = directoriesPage.CreateSupportFragment(this);
+            var educationListPage = new EducationListPage();
+            var educationListFragment = educationListPage.CreateSupportFragment(this);
 
-            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.contentFrameLayout, fragmentDirectories).Commit();
+            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.contentFrameLayout, educationListFragment).Commit();
 
             var set = this.CreateBindingSet<EducationListActivity, EducationListViewModel>();
             // The page's BindingContext becomes the whole view model.
-            set.Bind(directoriesPage)
+            set.Bind(educationListPage)
                 .For(v => v.BindingContext)
                 .To(vm => vm);
             set.Apply();

@@ -29,12 +29,12 @@ namespace Ellalia.Mobile.Droid.Activities
             base.OnCreate(bundle);
             SetContentView(Resource.Layout.activity_single_fragment);
 
-            var NearMePage = new NearMePage();
-            var fragment = NearMePage.CreateSupportFragment(this);
+            var nearMePage = new NearMePage();
+            var fragment = nearMePage.CreateSupportFragment(this);
             SupportFragmentManager.BeginTransaction().Replace(Resource.Id.content_frame, fragment).Commit();
             
             var set = this.CreateBindingSet<NearMeActivity, NearMeViewModel>();
-            set.Bind(NearMePage).For(v => v.BindingContext).To(vm => vm);
+            set.Bind(nearMePage).For(v => v.BindingContext).To(vm => vm);
             set.Apply();
         }
 

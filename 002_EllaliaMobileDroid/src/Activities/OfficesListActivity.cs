@@ -21,14 +21,14 @@ namespace Ellalia.Mobile.Droid.Activities
             // Inflate the container before the transaction that fills contentFrameLayout.
             SetContentView(Resource.Layout.FrameLayout);
 
-            var directoriesPage = new OfficesListPage();
-            var fragmentDirectories = directoriesPage.CreateSupportFragment(this);
+            var officesListPage = new OfficesListPage();
+            var officesListFragment = officesListPage.CreateSupportFragment(this);
 
-            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.contentFrameLayout, fragmentDirectories).Commit();
+            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.contentFrameLayout, officesListFragment).Commit();
 
             var set = this.CreateBindingSet<OfficesListActivity, OfficesListViewModel>();
             // The view model itself is bound as the page's BindingContext.
-            set.Bind(directoriesPage)
+            set.Bind(officesListPage)
                 .For(v => v.BindingContext)
                 .To(vm => vm);
             set.Apply();

@@ -21,9 +21,9 @@ namespace Ellalia.Mobile.Droid.Activities
             SetContentView(Resource.Layout.FrameLayout);
 
             var settingsPage = new SettingsPage();
-            var fragmentDirectories = settingsPage.CreateSupportFragment(this);
+            var settingsFragment = settingsPage.CreateSupportFragment(this);
 
-            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.contentFrameLayout, fragmentDirectories).Commit();
+            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.contentFrameLayout, settingsFragment).Commit();
 
             var set = this.CreateBindingSet<SettingsActivity, SettingsViewModel>();
             // This binds the page's BindingContext to the view model itself.

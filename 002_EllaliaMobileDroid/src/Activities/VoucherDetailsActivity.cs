@@ -23,9 +23,9 @@ namespace Ellalia.Mobile.Droid.Activities
             SetContentView(Resource.Layout.FrameLayout);
 
             var voucherDetailsPage = new VoucherDetailsPage();
-            var fragmentDirectories = voucherDetailsPage.CreateSupportFragment(this);
+            var voucherDetailsFragment = voucherDetailsPage.CreateSupportFragment(this);
 
-            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.contentFrameLayout, fragmentDirectories).Commit();
+            SupportFragmentManager.BeginTransaction().Replace(Resource.Id.contentFrameLayout, voucherDetailsFragment).Commit();
 
             var set = this.CreateBindingSet<VoucherDetailsActivity, VoucherDetailsViewModel>();
             // This binds the whole view model as the page's BindingContext.
