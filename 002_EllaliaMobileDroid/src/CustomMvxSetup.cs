@@ -102,7 +102,7 @@ namespace Ellalia.Mobile.Droid
                 return Task.FromResult(false);
             if (presenter == null)
                 return Task.FromResult(false);
-            if (arg.CloseToMain == true)
+            if (arg.CloseToMain)
             {
                 var intent = new Intent(ApplicationContext, typeof(DashboardActivity));
                 // ClearTop with SingleTop reuses an existing dashboard and removes the activities

@@ -34,7 +34,6 @@ namespace Ellalia.Mobile.Droid.Activities
             Window.DecorView.Background?.Dispose();
             Window.DecorView.Background = null;
 
-            var viewModel = ViewModel;
             base.OnDestroy();
         }
 

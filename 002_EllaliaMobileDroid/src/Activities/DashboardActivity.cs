@@ -15,6 +15,7 @@ namespace Ellalia.Mobile.Droid.Activities
     using Ellalia.Mobile.AppXF;
     using Ellalia.Mobile.AppXF.Services;
     using Xamarin.Forms.Platform.Android;
+    using Ellalia.Mobile.Droid.Enums;
     using Ellalia.Mobile.Droid.Helpers;
     using Ellalia.Mobile.Droid.Services;
     using MvvmCross;
@@ -61,7 +62,7 @@ namespace Ellalia.Mobile.Droid.Activities
 
             /// Workaround to fix deadlock issue: only seems to happen on API 28 but 
             /// better safect than sorry. Github issue: https://github.com/xamarin/Xamarin.Forms/issues/4208
-            await System.Threading.Tasks.Task.Delay(500);
+            await Task.Delay(500);
 
             // Prompts if any of fine location, coarse location or camera is missing. All three are
             // requested together under id 0.
@@ -69,7 +70,7 @@ namespace Ellalia.Mobile.Droid.Activities
                 ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.AccessCoarseLocation) != Android.Content.PM.Permission.Granted ||
                 ContextCompat.CheckSelfPermission(this, Android.Manifest.Permission.Camera) != Android.Content.PM.Permission.Granted)
             {
-                const int requestLocationId = 0;
+                const int requestLocationId = (int)PermissionId.LocationPermission;
                 string[] permissions = { Android.Manifest.Permission.AccessCoarseLocation, Android.Manifest.Permission.AccessFineLocation, Android.Manifest.Permission.Camera };
                 this.RequestPermissions(permissions, requestLocationId);
             }
@@ -81,7 +82,7 @@ namespace Ellalia.Mobile.Droid.Activities
 
             // Id 0 covers the combined request, so only fine location decides whether tracking
             // starts. A camera denial under that id raises no toast.
-            if (requestCode == 0 /* Location permission */)
+            if (requestCode == (int)PermissionId.LocationPermission)
             {
                 string locationPermission = Android.Manifest.Permission.AccessFineLocation;
                 if (this.CheckSelfPermission(locationPermission) == Android.Content.PM.Permission.Granted)
@@ -93,7 +94,7 @@ namespace Ellalia.Mobile.Droid.Activities
                     AlertService.Toast(AppXF.Resources.AppResource.Error_LocationPermissionDenied);
                 }
             }
-            else if (requestCode == 1) /* Camera permission */
+            else if (requestCode == (int)PermissionId.ScanAndPayCamera)
             {
                 string cameraPermission = Android.Manifest.Permission.Camera;
                 if (this.CheckSelfPermission(cameraPermission) != Android.Content.PM.Permission.Granted)

@@ -23,35 +23,31 @@ namespace Ellalia.Mobile.Droid.Helpers
         {
             try
             {
-                GoogleApiClient googleApiClient = null;
+                GoogleApiClient googleApiClient = new GoogleApiClient.Builder(activity)
+                .AddApi(LocationServices.API).Build();
+                googleApiClient.Connect();
 
+                LocationRequest locRequest = new LocationRequest()
+                    .SetPriority(LocationRequest.PriorityHighAccuracy)
+                    .SetInterval(FIVE_MINUTES)
+                    .SetFastestInterval(TWO_MINUTES);
+
+                LocationSettingsRequest.Builder builder = new LocationSettingsRequest.Builder().AddLocationRequest(locRequest);
+                // False lets the system dialog offer its "never" choice instead of always
+                // showing.
+                builder.SetAlwaysShow(false);
+                var result = await LocationServices.SettingsApi.CheckLocationSettingsAsync(googleApiClient,
+                builder.Build());
+
+                // The client is only needed for this check, so it lets go of the activity.
+                googleApiClient.Disconnect();
+
+                if (result.Status.StatusCode == LocationSettingsStatusCodes.ResolutionRequired)
                 {
-                    googleApiClient = new GoogleApiClient.Builder(activity)
-                    .AddApi(LocationServices.API).Build();
-                    googleApiClient.Connect();
-
-                    LocationRequest locRequest = new LocationRequest()
-                        .SetPriority(LocationRequest.PriorityHighAccuracy)
-                        .SetInterval(FIVE_MINUTES)
-                        .SetFastestInterval(TWO_MINUTES);
-
-                    LocationSettingsRequest.Builder builder = new LocationSettingsRequest.Builder().AddLocationRequest(locRequest);
-                    // False lets the system dialog offer its "never" choice instead of always
-                    // showing.
-                    builder.SetAlwaysShow(false);
-                    var result = await LocationServices.SettingsApi.CheckLocationSettingsAsync(googleApiClient,
-                    builder.Build());
-
-                    // The client is only needed for this check, so it lets go of the activity.
-                    googleApiClient.Disconnect();
-
-                    if (result.Status.StatusCode == LocationSettingsStatusCodes.ResolutionRequired)
-                    {
-                        result.Status.StartResolutionForResult(activity, 0);
-                    }
+                    result.Status.StartResolutionForResult(activity, 0);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
             }
         }

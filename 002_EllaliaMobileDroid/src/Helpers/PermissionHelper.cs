@@ -44,7 +44,7 @@ namespace Ellalia.Mobile.Droid.Helpers
         /// <param name="serviceAction">The action for the permissions that require the service to function.</param>
         /// <param name="toastError">Error text to be displayed when the service requirements are not met. Default: "Additional service is required for Ellalia to operate"</param>
         /// <param name="toastGranted">Notification text for the use of the resource once it has been granted. Default: "Access to services granted"</param>
-        public static bool CheckServicePermission(List<string> permissionsList, PermissionId requestId, Action serviceAction, string toastError = "Additional service is required for Ellalia to operate", string toastGranted = "Access to services granted")
+        public static bool CheckServicePermission(List<string> permissionsList, PermissionId requestId, Action serviceAction, string toastError = PermissionToastError, string toastGranted = PermissionToastGranted)
         {
             PermissionList = permissionsList;
             PermissionRequestId = (int)requestId;
