@@ -134,7 +134,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 
                 // A null MyCountry counts as not enabled, so the Members Plus entry is left out of
                 // the side menu.
-                return AccountDetails.MyCountry != null && AccountDetails.MyCountry.CountryId == 61;
+                return AccountDetails.MyCountry != null && AccountDetails.MyCountry.CountryId == (int)CountryEnums.Australia;
             }
         }
 
@@ -158,12 +158,12 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
             // The handler ignores the message contents; any DashboardMessage rebuilds the menu and
             // tiles and re-raises every localized caption.
-            _refreshPageToken = Messenger.Subscribe<DashboardMessage>((DashboardMessage selection) =>
+            _refreshPageToken = Messenger.Subscribe<DashboardMessage>((DashboardMessage message) =>
             {
                 RefreshDashboardTexts();
             }, 
             MvxReference.Weak, 
-            $"dashboard");
+            "dashboard");
         }
 
         private void RefreshDashboardTexts()

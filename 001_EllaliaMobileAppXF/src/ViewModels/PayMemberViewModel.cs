@@ -84,7 +84,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 showCameraError = !await PermissionService.RequestCameraPermission();
             }
 
-            if (showCameraError == true)
+            if (showCameraError)
             {
                 string textAccessHeading = AppResource.Camera_AccessHeading;
                 string textAccessMessage = AppResource.Camera_AccessMessage;
