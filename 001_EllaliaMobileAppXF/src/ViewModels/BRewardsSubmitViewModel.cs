@@ -276,7 +276,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
         public void ValidateTheirIndustry()
         {
-            IsIndustryMissing = string.IsNullOrWhiteSpace(TheirIndustry) == true;
+            IsIndustryMissing = string.IsNullOrWhiteSpace(TheirIndustry);
         }
 
         public void ValidateTheirPhoneNumber()

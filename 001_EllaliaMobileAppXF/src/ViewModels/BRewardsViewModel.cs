@@ -69,7 +69,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
         {
             // Prepare assumes AgreementDto is non-null; UpdateViewVisibilities and every flow
             // checker dereference it without a check.
-            AgreementDto = parameter.AgreementDto; ;
+            AgreementDto = parameter.AgreementDto;
             RewardActivity = parameter.RewardActivity;
             // UpdateViewVisibilities is async void and is not awaited, so BPoints is set and
             // Prepare returns before the statement check finishes and the visibility properties
@@ -92,7 +92,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             CanSeeMyBCStatements = await CanViewMyBCStatement();
             ShowTAndCCheckbox = !IsAgreementAccepted();
             if (ShowTAndCCheckbox)
-                IAgreeCheckboxText = SetAgreementAcceptanceWording();
+                IAgreeCheckboxText = GetAgreementAcceptanceWording();
             ShowRedeemLockedText = IsAgreementAccepted() && !HasPrincipalSigned();
             // Shows the link unless the locked-redeem text is showing. When the agreement is not
             // accepted, ShowRedeemLockedText is already false, so the second test only matters for
@@ -100,7 +100,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             ShowTAndCLink = !ShowRedeemLockedText || !IsAgreementAccepted();
             EarnRedeemActivityButtonsPadlocked = (IsFlow1() || IsFlow1AlternativeA() || IsFlow1AlternativeB() || IsFlow2() || IsFlow4());
             EarnAndRedeemActivityButtonsUnlocked = IsFlow3();
-            EarnUnlockedAndRedeemButtonPadlocked = IsFlow4Altertive();
+            EarnUnlockedAndRedeemButtonPadlocked = IsFlow4Alternative();
             ShowActivityButton = !IsFlow1AlternativeA() && !IsFlow3Alternative();
             AgreementContent = AgreementDto.Content;
             IsUserAccountSignee = AgreementDto.IsAccountSignee;
@@ -269,7 +269,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             return AgreementDto.HasSigned;
         }
 
-        private string SetAgreementAcceptanceWording()
+        private string GetAgreementAcceptanceWording()
         {
             var agreementAcceptanceWording = AppResource.AsACardholderIAgree;
             // A signee who has not yet signed as signee accepts on behalf of the cardholder as
@@ -322,7 +322,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             return AgreementDto.HasSigned && !AgreementDto.HasAccountSigneeSigned && AgreementDto.IsAccountSignee;
         }
 
-        private bool IsFlow4Altertive()
+        private bool IsFlow4Alternative()
         {
             return AgreementDto.HasSigned && !AgreementDto.HasAccountSigneeSigned && !AgreementDto.IsAccountSignee;
         }

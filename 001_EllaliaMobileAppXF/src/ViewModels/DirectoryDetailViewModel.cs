@@ -246,8 +246,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
         private int GetCurrentIndex(string referenceId)
         {            
-             int result = DirectoryService.PreselectedDirectoryListings.FindIndex(p => p.ReferenceId == referenceId);
-            return result;
+            return DirectoryService.PreselectedDirectoryListings.FindIndex(p => p.ReferenceId == referenceId);
         }
 
         #region Attributes

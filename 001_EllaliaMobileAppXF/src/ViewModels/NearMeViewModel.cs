@@ -46,9 +46,9 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 LocationService.Start();
         }
 
-        private void LocationService_GPSAvailabilityChangedEvent(object sender, GPSPermissionEnums gPSPermission)
+        private void LocationService_GPSAvailabilityChangedEvent(object sender, GPSPermissionEnums gpsPermission)
         {
-            switch (gPSPermission)
+            switch (gpsPermission)
             {
                 case GPSPermissionEnums.Unknown:
                     // When permission becomes unknown or denied, shown listings are cleared so
@@ -305,8 +305,8 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                     string otherPhone =(OtherPhone ?? "").Replace(" ", "");
                     if (!string.IsNullOrWhiteSpace(phone) && !string.IsNullOrWhiteSpace(otherPhone))
                     {
-                        string[] phons = new string[] { phone, otherPhone };
-                        ViewHelper.RaiseMakeCall(phons);
+                        string[] phones = new string[] { phone, otherPhone };
+                        ViewHelper.RaiseMakeCall(phones);
                     }
                     else if (!string.IsNullOrWhiteSpace(phone))
                     {
