@@ -10,7 +10,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
         /// <summary>
         /// Copies the given items, so later changes to that list don't reach this group.
         /// </summary>
-        public CategoryGroup(string name, List<VELLELORCategory> animals) : base(animals)
+        public CategoryGroup(string name, List<VELLELORCategory> categories) : base(categories)
         {
             Name = name;
         }

@@ -45,7 +45,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
             {
                 category = CategoryService.GetCategoryDB(category.CategoryId);
             }
-            var list = new DirectoryListParams()
+            var listParams = new DirectoryListParams()
             {
                 CountryName = _directoryListParams.CountryName,
                 SearchDisplayText = category.DisplayName,
@@ -55,7 +55,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 CategoryId = category.CategoryId
             };
 
-            NavigationService.Navigate<DirectoryListingListViewModel, DirectoryListParams>(list);
+            NavigationService.Navigate<DirectoryListingListViewModel, DirectoryListParams>(listParams);
 
             // Clearing the selection lets the same item be tapped again; the setter calls back in
             // with null, which returns at the guard above.
@@ -100,7 +100,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
             if (_defaultCategories.Any())
             {
-                foreach (VELLELORCategory category in _defaultCategories.Select(x => x))
+                foreach (VELLELORCategory category in _defaultCategories)
                 {
                     var categoriesList = CategoryService.GetCategoriesDB(category.CategoryId).Where(p =>
                           p.DisplayName.ToLower().Contains(query.ToLower())).ToList();
@@ -127,7 +127,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 // duplicate the groups.
                 if (_allCategories == null) _allCategories = new List<CategoryGroup>();
 
-                foreach (VELLELORCategory parentCat in categories.Select(x => x))
+                foreach (VELLELORCategory parentCat in categories)
                 {
                     var subCatList = CategoryService.GetCategoriesDB(parentCat.CategoryId);
                     subCatList.Insert(0, new VELLELORCategory()

@@ -97,7 +97,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
         /// <summary>
         /// The index must lie inside DistanceTypeList, or the indexer throws.
         /// </summary>
-        public void SelectedDistanceLangeChanged(int index)
+        public void SelectedDistanceTypeChanged(int index)
         {
             SelectedDistanceType = DistanceTypeList[index];
         }

@@ -62,7 +62,7 @@ namespace Ellalia.Mobile.AppXF.Views
 
         void Distance_SelectedIndexChanged(object sender, EventArgs e)
         {
-            bindingVM.SelectedDistanceLangeChanged(distancePicker.SelectedIndex);
+            bindingVM.SelectedDistanceTypeChanged(distancePicker.SelectedIndex);
         }
     }
 }
