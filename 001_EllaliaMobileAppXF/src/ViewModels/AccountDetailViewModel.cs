@@ -63,7 +63,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                     ShowPoints = dashboard.BPointsEnabled;
                     // Points stay unchanged when the account is null; only the text fields are
                     // cleared.
-                    Points = (decimal)dashboard.BPoints;
+                    Points = dashboard.BPoints;
                 }
             }
             else

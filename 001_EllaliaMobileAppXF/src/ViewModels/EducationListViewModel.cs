@@ -43,7 +43,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 string buttonText = link.LinkType.ToLinkText();
 
                 // Country 66 gets country-specific button text and link handling.
-                if (AccountDetails.MyCountry.CountryId == 66)
+                if (AccountDetails.MyCountry.CountryId == (int)CountryEnums.Thailand)
                 {
                     if (link.LinkType == MenuLinks.TradeRules)
                         buttonText = AppResource.TradeRulesInEnglish.ToUpper();

@@ -37,7 +37,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
                 case "next":
                     // IsEntryValid skips the name flag, but the full Validate call still checks
                     // the name. Navigation happens only when all three fields pass.
-                    if (!IsEntryValid || Validate(ValidateType.All) == false)
+                    if (!IsEntryValid || !Validate(ValidateType.All))
                         return;
                     // An amount that cannot be parsed becomes 0. The decimal is then narrowed to
                     // double for the confirmation parameters.
