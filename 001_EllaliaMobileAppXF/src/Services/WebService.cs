@@ -29,7 +29,7 @@ namespace Ellalia.Mobile.AppXF.Services
         IAuthLoginApi _authLoginApi;
         IMarketplaceApi _marketplaceApi;
         IAnonymousWebApi _anonymousWebApi;
-        IWebApi _iwebApi;
+        IWebApi _webApi;
         IBRewardsApi _bRewardsApi;
 
         IUserService UserService => Mvx.IoCProvider.Resolve<IUserService>();
@@ -315,17 +315,17 @@ namespace Ellalia.Mobile.AppXF.Services
 		/// Only ApiDirectoryWithNearbyArray yields listings; any other type returns null.
 		/// SearchOrigin is always overwritten, to 0,0 when the server gave no reference point.
 		/// </summary>
-		List<DirectoryListing> DeserialiseDirectoryResultsV2(ApiBaseDirectory apiDirectory1)
+		List<DirectoryListing> DeserialiseDirectoryResultsV2(ApiBaseDirectory apiDirectory)
 		{
 			List<DirectoryListing> directories = null;
 
             LocationSearchedReferencePoint locationSearchedReferencePoint = null;
 
-            if (apiDirectory1 is ApiDirectoryWithNearbyArray)
+            if (apiDirectory is ApiDirectoryWithNearbyArray)
             {
-                var apiDirectory2 = (ApiDirectoryWithNearbyArray)apiDirectory1;
-                locationSearchedReferencePoint = apiDirectory2.LocationSearchedReferencePoint;
-                directories = GetFavoriteListings(apiDirectory2.Nearby.Response);
+                var nearbyDirectory = (ApiDirectoryWithNearbyArray)apiDirectory;
+                locationSearchedReferencePoint = nearbyDirectory.LocationSearchedReferencePoint;
+                directories = GetFavoriteListings(nearbyDirectory.Nearby.Response);
             }
 
             DirectoryService.SearchOrigin = new GeoPoint();
@@ -387,8 +387,8 @@ namespace Ellalia.Mobile.AppXF.Services
 
         public async Task<ApiResponseMessage<OnlineTransactionInfo>> CustomerCreateTransaction(CustomerTransactionIntent transaction)
         {
-            var transactionInfoReponse = await GetResponseAsync<OnlineTransactionInfo>(WebApi.CustomerCreateTransaction(transaction));
-            var transactionInfo = transactionInfoReponse.Content;
+            var transactionInfoResponse = await GetResponseAsync<OnlineTransactionInfo>(WebApi.CustomerCreateTransaction(transaction));
+            var transactionInfo = transactionInfoResponse.Content;
 
             if (transactionInfo != null)
             {
@@ -397,18 +397,18 @@ namespace Ellalia.Mobile.AppXF.Services
                 transactionInfo.ErrorMessage = transactionInfo.TransactionId > 0 ? "" : transactionInfo.ErrorMessage ?? "";
             }
 
-            return transactionInfoReponse;
+            return transactionInfoResponse;
         }
 
         public async Task<ApiResponseMessage<OnlineTransactionInfo>> BucqiCreateTransaction(ExternalTransactionIntent externalReference)
         {
-            var transactionInfoReponse = await GetResponseAsync<OnlineTransactionInfo>(WebApi.BucqiCreateTransaction(externalReference));
+            var transactionInfoResponse = await GetResponseAsync<OnlineTransactionInfo>(WebApi.BucqiCreateTransaction(externalReference));
 
-            var transactionInfo = transactionInfoReponse.Content;
+            var transactionInfo = transactionInfoResponse.Content;
             if (transactionInfo != null)
                 transactionInfo.TrxType = OnlineTransactionType.PayMember;
 
-            return transactionInfoReponse;
+            return transactionInfoResponse;
         }
 
 		public async Task<ApiResponseMessage<List<AddressBook>>> GetAddressBook(AddressBookTypes addressBookType)
@@ -447,14 +447,14 @@ namespace Ellalia.Mobile.AppXF.Services
         {
             string lang = (UserSettingsService.EnglishThaiOverride && language.Code.StartsWith("th")) ? defaultLanguage : language.Code;
 
-            var tempCategoriesReponse = await GetResponseAsync<List<DirectoryCategoryDto>>(WebApi.GetAllCategories(lang));
+            var tempCategoriesResponse = await GetResponseAsync<List<DirectoryCategoryDto>>(WebApi.GetAllCategories(lang));
             var apiResponse = new ApiResponseMessage<List<VELLELORCategory>>
             {
-                ErrorMessage = tempCategoriesReponse.ErrorMessage,
-                IsAuthorized = tempCategoriesReponse.IsAuthorized
+                ErrorMessage = tempCategoriesResponse.ErrorMessage,
+                IsAuthorized = tempCategoriesResponse.IsAuthorized
             };
 
-            var tempCategories = tempCategoriesReponse.Content;
+            var tempCategories = tempCategoriesResponse.Content;
 			try
 			{
 				// A null or empty list leaves Content null. Mapping errors are only logged, and
@@ -627,14 +627,14 @@ namespace Ellalia.Mobile.AppXF.Services
 
         public async Task<ApiResponseMessage<bool>> AddReferral(MemberReferralDto memberReferral)
         {
-            var referalResponse = await GetResponseAsync<string>(BRewardsApi.AddReferral(memberReferral));
+            var referralResponse = await GetResponseAsync<string>(BRewardsApi.AddReferral(memberReferral));
             var apiResponse = new ApiResponseMessage<bool>
             {
-                ErrorMessage = referalResponse.ErrorMessage,
-                IsAuthorized = referalResponse.IsAuthorized
+                ErrorMessage = referralResponse.ErrorMessage,
+                IsAuthorized = referralResponse.IsAuthorized
             };
-            if (referalResponse.Content != null)
-                apiResponse.Content = string.IsNullOrWhiteSpace(referalResponse.ErrorMessage);
+            if (referralResponse.Content != null)
+                apiResponse.Content = string.IsNullOrWhiteSpace(referralResponse.ErrorMessage);
 
             return apiResponse;
         }
@@ -828,12 +828,12 @@ namespace Ellalia.Mobile.AppXF.Services
 		/// </summary>
 		IWebApi GetWebApi()
 		{
-            if (_iwebApi == null || UserService.ResetWebApiToken)
+            if (_webApi == null || UserService.ResetWebApiToken)
             {
-                _iwebApi = RestService.For<IWebApi>(GetHttpClient(UrlConstants.MyBcBaseUrl, true, true), new RefitSettings(new NewtonsoftJsonContentSerializer()));
+                _webApi = RestService.For<IWebApi>(GetHttpClient(UrlConstants.MyBcBaseUrl, true, true), new RefitSettings(new NewtonsoftJsonContentSerializer()));
             }
 
-            return _iwebApi;
+            return _webApi;
         }
 
         /// <summary>
@@ -856,7 +856,7 @@ namespace Ellalia.Mobile.AppXF.Services
 		/// </summary>
 		public void ResetApis()
 		{
-			_iwebApi = null;
+			_webApi = null;
 			_authLoginApi = null;
 			_marketplaceApi = null;
 			_anonymousWebApi = null;
@@ -921,8 +921,7 @@ namespace Ellalia.Mobile.AppXF.Services
 				if (error == null && message != null)
 				{
 					SetAuthTokenLastRequestDate(response);
-					string responseString = message;
-					var responseObject = JsonConvert.DeserializeObject<T>(responseString);
+					var responseObject = JsonConvert.DeserializeObject<T>(message);
                     return new ApiResponseMessage<T>(responseObject, null, true);
 				}
 
