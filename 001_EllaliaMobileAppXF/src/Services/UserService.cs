@@ -63,7 +63,7 @@ namespace Ellalia.Mobile.AppXF.Services
         /// <summary>
         /// Throws if AccountDetails is null; only call after a successful GetAccount.
         /// </summary>
-        public bool IsNzOrAu => this.AccountDetails.MyCountry != null && (this.AccountDetails.MyCountry.CountryId == 61 || this.AccountDetails.MyCountry.CountryId == 64);
+        public bool IsNzOrAu => this.AccountDetails.MyCountry != null && (this.AccountDetails.MyCountry.CountryId == (int)CountryEnums.Australia || this.AccountDetails.MyCountry.CountryId == (int)CountryEnums.NewZealand);
 
         public bool NeedUserRelogin { get; set; }
 
@@ -132,7 +132,7 @@ namespace Ellalia.Mobile.AppXF.Services
             _cachedDashboardLastUpdated = DateTime.Now;
 
             var apiResponse = await WebService.GetDashboard();
-            _cachedDashboard = apiResponse.Content as DashboardDTO;
+            _cachedDashboard = apiResponse.Content;
 
             return _cachedDashboard;
         }
@@ -143,13 +143,13 @@ namespace Ellalia.Mobile.AppXF.Services
         /// </summary>
         private async Task<Account> GetAccountDetail()
         {
-            var details = (await this.WebService.GetResponseAsync<Account>(this.WebService.GetAccount())).Content as Account;
+            var details = (await this.WebService.GetResponseAsync<Account>(this.WebService.GetAccount())).Content;
 
             if (details != null)
             {
                 var languageResponse = await WebService.GetSelectedLanguage();
                 await WebService.GetDashboard();
-                var selectedLanguage = languageResponse.Content as PersonLanguage;
+                var selectedLanguage = languageResponse.Content;
 
                 if (selectedLanguage != null)
                 {
@@ -254,7 +254,7 @@ namespace Ellalia.Mobile.AppXF.Services
         public async Task<AuthLoginStatus> Login(string username, string password)
         {
             var apiResponse = await WebService.GetAuth0Token(username, password);
-            var loginResult = apiResponse.Content as Auth0Response;
+            var loginResult = apiResponse.Content;
 
             if (loginResult != null)
             {
@@ -313,7 +313,7 @@ namespace Ellalia.Mobile.AppXF.Services
             _cacheLastUpdated = DateTime.Now;
 
             var apiResponse = await WebService.GetMe();
-            _cachedPerson = apiResponse.Content as Person;
+            _cachedPerson = apiResponse.Content;
 
             return _cachedPerson;
         }
@@ -323,7 +323,7 @@ namespace Ellalia.Mobile.AppXF.Services
             var apiResponse = await WebService.IsMobileInMobileEnabled();
             if (apiResponse.IsSuccess && apiResponse.Content != null)
             {
-                var result = apiResponse.Content as StatementIsEnabledResponse;
+                var result = apiResponse.Content;
 
                 // The server reports the flag as the string "1"; anything else is false.
                 return result.Value == "1";
@@ -333,7 +333,7 @@ namespace Ellalia.Mobile.AppXF.Services
         }
 
         /// <summary>
-        /// Cached until ResetCredentials; a non-bool response throws here.
+        /// Cached until ResetCredentials.
         /// </summary>
         public async Task<bool> CanUserViewMyBCStatement()
         {
@@ -341,7 +341,7 @@ namespace Ellalia.Mobile.AppXF.Services
             if (!_canViewBCStatement.HasValue)
             {
                 var apiResponse = await WebService.CanViewStatements();
-                _canViewBCStatement = (apiResponse.Content as bool?).Value;
+                _canViewBCStatement = apiResponse.Content;
             }
 
             return _canViewBCStatement.Value;
