@@ -24,7 +24,7 @@ namespace Ellalia.Mobile.AppXF.Services
             // Each AiForms dialog, loader and toast first runs the locale setup for AiForms.
             DeviceLocale.InitAiFormsDialog();
 
-            var ret = await Dialog.Instance.ShowAsync<ListviewDialog>(new
+            await Dialog.Instance.ShowAsync<ListviewDialog>(new
             {
                 Title = message,
                 ItemsSource = items,
@@ -78,8 +78,7 @@ namespace Ellalia.Mobile.AppXF.Services
         }
 
         /// <summary>
-        /// Despite the name, the default 3000 is passed as the toast Length, so the value is used
-        /// as milliseconds.
+        /// The length is given in seconds (3 by default) and passed to the toast as milliseconds.
         /// </summary>
         public void Toast(string text, int? toastLengthSeconds = null)
         {

@@ -56,10 +56,10 @@ namespace Ellalia.Mobile.AppXF.Services
             MainThread.BeginInvokeOnMainThread(() =>
             {
                 var dtTime = DateTime.Now.ToLocalTime();
-                var dtTimeOffSet = dtTime.TimeOfDay;
+                var timeOfDay = dtTime.TimeOfDay;
                 // Rebuilt from its parts to drop the sub-second ticks.
                 Settings.LanguagesLastRequestDate = new DateTime(dtTime.Year, dtTime.Month, dtTime.Day,
-                    dtTimeOffSet.Hours, dtTimeOffSet.Minutes, dtTimeOffSet.Seconds);
+                    timeOfDay.Hours, timeOfDay.Minutes, timeOfDay.Seconds);
             });
 
             UpdateLanguages(languages);
@@ -100,8 +100,7 @@ namespace Ellalia.Mobile.AppXF.Services
 
         public List<VELLELORLanguage> GetLanguagesDB()
         {
-            var data = DatabaseService.GetAll<VELLELORLanguage>();
-            return data;
+            return DatabaseService.GetAll<VELLELORLanguage>();
         }
 
     }

@@ -26,8 +26,7 @@ namespace Ellalia.Mobile.AppXF.Services
         {
             try
             {
-                var isNZOrAU = UserService.IsNzOrAu;
-                IsMarketPlaceLive = isNZOrAU;
+                IsMarketPlaceLive = UserService.IsNzOrAu;
             }
             catch (Exception e)
             {

@@ -75,9 +75,9 @@ namespace Ellalia.Mobile.AppXF.Services
             MainThread.BeginInvokeOnMainThread(() =>
             {
                 var dtTime = DateTime.Now.ToLocalTime();
-                var dtTimeOffset = dtTime.TimeOfDay;
+                var timeOfDay = dtTime.TimeOfDay;
                 Settings.InvoicesLastRequestDate = new DateTime(dtTime.Year, dtTime.Month, dtTime.Day,
-                    dtTimeOffset.Hours, dtTimeOffset.Minutes, dtTimeOffset.Seconds);
+                    timeOfDay.Hours, timeOfDay.Minutes, timeOfDay.Seconds);
             });
 
             var invoices = new List<InvoiceSeriesData>();

@@ -68,8 +68,8 @@ namespace Ellalia.Mobile.AppXF.Services
 
             // Thread defaults stay invariant, so number and date formatting does not follow the
             // chosen UI language.
-            CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
-            CultureInfo.DefaultThreadCurrentUICulture = System.Globalization.CultureInfo.InvariantCulture;
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+            CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.InvariantCulture;
             var mainLanguageIsoName = Culture.TwoLetterISOLanguageName;
 
 
