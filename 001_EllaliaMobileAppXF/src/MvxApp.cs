@@ -20,7 +20,7 @@ namespace Ellalia.Mobile.AppXF
 		/// Both thresholds are in physical pixels, since MainDisplayInfo reports raw pixel
 		/// dimensions rather than device-independent units.
 		/// </summary>
-		private static readonly int smallWeightResolution = DeviceInfo.Platform == DevicePlatform.iOS ? 640 : 768; //iPhone SE: 640 | Google Pixel: 768
+		private static readonly int smallWidthResolution = DeviceInfo.Platform == DevicePlatform.iOS ? 640 : 768; //iPhone SE: 640 | Google Pixel: 768
 		private static readonly int smallHeightResolution = DeviceInfo.Platform == DevicePlatform.iOS ? 1136 : 1280; //iPhone SE: 1136 | Google Pixel: 1280
 
 		public static ActiveProfiles ActiveProfile { get; set; }
@@ -76,7 +76,7 @@ namespace Ellalia.Mobile.AppXF
 			var height = displayInfo.Height;
 			// Both dimensions must be within the limits; a screen small in only one of them keeps
 			// full scale.
-			if (width <= smallWeightResolution && height <= smallHeightResolution)
+			if (width <= smallWidthResolution && height <= smallHeightResolution)
 				return 0.9;
 			return 1;
 		}

@@ -45,13 +45,13 @@ namespace Ellalia.Mobile.AppXF.Helpers
             return Device.RuntimePlatform == Device.Android ? $"{image}.png".ToLower() : $"ButtonImages/{image}.png";
         }
 
-        public static string GetFlagImage(string buttonImage)
+        public static string GetFlagImage(string cultureCode)
         {
             string image;
 
             // Matching is exact and case-sensitive. Null or any other string gets the Australian
             // flag.
-            switch (buttonImage)
+            switch (cultureCode)
             {
                 case "ar-AE":
                     image = "ic_flaguae";

@@ -40,7 +40,7 @@ namespace Ellalia.Mobile.AppXF.Helpers
 
         public static string GetSeeHowUrl() => LinkService.GetLink(MenuLinks.SeeHow);
 
-        public static string GetMembersPluUrl() => LinkService.GetLink(MenuLinks.MembersPlus);
+        public static string GetMembersPlusUrl() => LinkService.GetLink(MenuLinks.MembersPlus);
 
         public static string GetReferBusinessUrl() => LinkService.GetLink(MenuLinks.ReferBusiness);
     }

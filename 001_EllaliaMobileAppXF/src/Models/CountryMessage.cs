@@ -7,9 +7,9 @@ namespace Ellalia.Mobile.AppXF.Models
     /// </summary>
     public class CountryMessage : MvxMessage
     {
-        public CountryMessage(object sender, VELLELORCountry velleLorCountry) : base(sender)
+        public CountryMessage(object sender, VELLELORCountry vellelorCountry) : base(sender)
         {
-            SelectedCountry = velleLorCountry;
+            SelectedCountry = vellelorCountry;
         }
 
         public VELLELORCountry SelectedCountry { get; private set; }

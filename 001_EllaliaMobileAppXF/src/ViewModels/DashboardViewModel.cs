@@ -899,7 +899,7 @@ namespace Ellalia.Mobile.AppXF.ViewModels
 
         private void GoToMembersPlusUrl()
         {
-            ViewHelper.RaiseShowUrl(UrlHelper.GetMembersPluUrl());
+            ViewHelper.RaiseShowUrl(UrlHelper.GetMembersPlusUrl());
         }
 
         private void GoToShoppingUrl()
