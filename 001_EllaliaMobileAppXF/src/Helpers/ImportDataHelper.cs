@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Diagnostics;
+using Ellalia.Mobile.AppXF.Enums;
 using Ellalia.Mobile.AppXF.Models;
 using Ellalia.Mobile.AppXF.Resources;
 using Ellalia.Mobile.AppXF.Services;
@@ -29,7 +30,7 @@ namespace Ellalia.Mobile.AppXF.Helpers
         {
             // Ids are set explicitly rather than taken from list position, so the order of entries
             // here does not matter.
-            var lans = new List<VELLELORLanguage>
+            var languages = new List<VELLELORLanguage>
             {
                 GetVELLELORLanguage(1, "en-AU", "English (Australia)"),
                 GetVELLELORLanguage(2, "th-TH", "ภาษาไทย (ประเทศไทย)"),
@@ -40,11 +41,11 @@ namespace Ellalia.Mobile.AppXF.Helpers
 
             // Each row is inserted on its own, so a failing insert is logged and skipped without
             // stopping the rest.
-            foreach (var lan in lans)
+            foreach (var language in languages)
             {
                 try
                 {
-                    DatabaseService.Insert(lan);
+                    DatabaseService.Insert(language);
                 }
                 catch (System.Exception exc)
                 {
@@ -73,13 +74,13 @@ namespace Ellalia.Mobile.AppXF.Helpers
         {
             var countries = new List<VELLELORCountry>
             {
-                GetVELLELORCountry(61, 10000, "Australia"),
-                GetVELLELORCountry(64, 5001, "New Zealand"),
-                GetVELLELORCountry(27, 120000, "South Africa"),
-                GetVELLELORCountry(66, 50000, "Thailand"),
-                GetVELLELORCountry(57, 0, "Cyprus", defaultTimeFormat: "hh:mm:ss a"),
-                GetVELLELORCountry(97, 25000, "United Arab Emirates"),
-                GetVELLELORCountry(44, 9500, "United Kingdom")
+                GetVELLELORCountry((int)CountryEnums.Australia, 10000, "Australia"),
+                GetVELLELORCountry((int)CountryEnums.NewZealand, 5001, "New Zealand"),
+                GetVELLELORCountry((int)CountryEnums.SouthAfrica, 120000, "South Africa"),
+                GetVELLELORCountry((int)CountryEnums.Thailand, 50000, "Thailand"),
+                GetVELLELORCountry((int)CountryEnums.Cyprus, 0, "Cyprus", defaultTimeFormat: "hh:mm:ss a"),
+                GetVELLELORCountry((int)CountryEnums.UnitedArabEmirates, 25000, "United Arab Emirates"),
+                GetVELLELORCountry((int)CountryEnums.UnitedKingdom, 9500, "United Kingdom")
             };
 
             foreach (var country in countries)

@@ -26,10 +26,10 @@ namespace Ellalia.Mobile.AppXF.Helpers
         private static ILanguageService LanguageService => Mvx.IoCProvider.Resolve<ILanguageService>();
         private static IAlertService AlertService => Mvx.IoCProvider.Resolve<IAlertService>();
 
-        public static void RaiseFindOnMap(double latitude, double longitude, string addresss)
+        public static void RaiseFindOnMap(double latitude, double longitude, string address)
         {
             var location = new Xamarin.Essentials.Location(latitude, longitude);
-            var options = new MapLaunchOptions { Name = addresss };
+            var options = new MapLaunchOptions { Name = address };
 
             Map.OpenAsync(location, options);
         }
@@ -228,7 +228,7 @@ namespace Ellalia.Mobile.AppXF.Helpers
                 ? currencyTradeSymbol
                 : UserService.AccountDetails?.CurrencyTradeSymbol ?? string.Empty;
 
-            System.Text.StringBuilder returnValue = new StringBuilder();
+            StringBuilder returnValue = new StringBuilder();
             //Will return eg $2.34
             returnValue.Append(amount.ToString("C", cultureInfo));
             //if needed to indicate it is a trade currency, will append (BC)
@@ -259,14 +259,14 @@ namespace Ellalia.Mobile.AppXF.Helpers
             // A distance of exactly 0 formats as empty text.
             if (distance == 0) return "";
             var settings = Mvx.IoCProvider.Resolve<IUserSettingsService>();
-            var dist = settings.UserDistanceType;
+            var distanceType = settings.UserDistanceType;
             string ret;
             // Input is always in kilometres. Metric switches to metres below 1 km: 0.45 gives
             // "450m" and 2.34 gives "2.3km".
-            if (dist.ShortName.ToLower() == "km") //metric
+            if (distanceType.ShortName.ToLower() == "km") //metric
             {
                 var radiusResult = distance >= 1 ? distance.ToString("N1") : (distance * 1000).ToString("N0");
-                var radiusShortName = distance >= 1 ? dist.ShortName : dist.MinorName;
+                var radiusShortName = distance >= 1 ? distanceType.ShortName : distanceType.MinorName;
                 ret = radiusResult + radiusShortName;
             }
             else //imperial
@@ -275,12 +275,12 @@ namespace Ellalia.Mobile.AppXF.Helpers
                 // 3 km shows as "1.9mi".
                 var radiusMiles = distance * 0.621371; //we must use km for the api
                 var radiusResult = radiusMiles >= 0.5 ? radiusMiles.ToString("N1") : (radiusMiles * 5280).ToString("N0");
-                var radiusShortName = radiusMiles >= 0.5 ? dist.ShortName : dist.MinorName;
+                var radiusShortName = radiusMiles >= 0.5 ? distanceType.ShortName : distanceType.MinorName;
                 ret = radiusResult + radiusShortName;
             }
             // Drops a trailing ".0" before the major unit, so "2.0km" becomes "2km". This only
             // matches where the current culture's decimal separator is a period.
-            return ret.Replace(".0" + dist.ShortName, dist.ShortName ?? "");
+            return ret.Replace(".0" + distanceType.ShortName, distanceType.ShortName ?? "");
         }
     }
 }

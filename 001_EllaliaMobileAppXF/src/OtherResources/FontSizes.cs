@@ -13,8 +13,7 @@ namespace Ellalia.Mobile.AppXF.OtherResources
         /// </summary>
         static double GetFontSize (double fontSize)
         {
-            var size = MvxApp.FontScale * fontSize;
-            return size;
+            return MvxApp.FontScale * fontSize;
         }
 
         public static double SmallSize1 = GetFontSize(10);
