@@ -21,7 +21,7 @@ namespace Ellalia.Mobile.AppXF.Pages
         {
             InitializeComponent();
 
-            this.SlideMenu = (SlideMenuView)new DashboardSideMenuPage();
+            this.SlideMenu = new DashboardSideMenuPage();
 
         }
 
@@ -50,7 +50,7 @@ namespace Ellalia.Mobile.AppXF.Pages
 
             if (_vm != null)
             {
-                ((SlideMenuView)this.SlideMenu).BindingContext = _vm;
+                this.SlideMenu.BindingContext = _vm;
 
                 View menuContainer = null;
 
@@ -95,7 +95,7 @@ namespace Ellalia.Mobile.AppXF.Pages
 
                 // Android adds 20 to the indicator offset, e.g. phone at scale 1 gives 410 + 20 =
                 // 430.
-                if (Device.RuntimePlatform == "Android")
+                if (Device.RuntimePlatform == Device.Android)
                     indicatorMargin.Top = indicatorMargin.Top + 20;
 
                 indicatorContainer.Margin = indicatorMargin;
