@@ -72,7 +72,7 @@ namespace Ellalia.Mobile.AppXF.Views
             mapView.Pins.Add(pin);
 
             if (mapView.CustomPins == null)
-                mapView.CustomPins = new System.Collections.Generic.List<Controls.CustomPin>();
+                mapView.CustomPins = new System.Collections.Generic.List<CustomPin>();
 
             mapView.CustomPins.Remove(pin);
             mapView.CustomPins.Add(pin);
@@ -92,10 +92,10 @@ namespace Ellalia.Mobile.AppXF.Views
             // map.
             if (e.Action == NotifyCollectionChangedAction.Add)
             {
-                var index = sender as System.Collections.ObjectModel.ObservableCollection<DirectoryListing>;
+                var listings = sender as System.Collections.ObjectModel.ObservableCollection<DirectoryListing>;
                 // Reads one item at NewStartingIndex, so a batch Add of several items yields a pin
                 // for its first item only.
-                var item = index.ElementAt(e.NewStartingIndex);
+                var item = listings.ElementAt(e.NewStartingIndex);
                 var position = new Position(item.Latitude, item.Longitude);
 
                 var pin = new CustomPin
@@ -115,7 +115,7 @@ namespace Ellalia.Mobile.AppXF.Views
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     if (mapView.CustomPins == null)
-                        mapView.CustomPins = new System.Collections.Generic.List<Controls.CustomPin>();
+                        mapView.CustomPins = new System.Collections.Generic.List<CustomPin>();
 
                     mapView.CustomPins.Add(pin);
                     mapView.Pins.Add(pin);
@@ -123,7 +123,7 @@ namespace Ellalia.Mobile.AppXF.Views
             }
         }
 
-        private bool ContainsMapPins(Controls.CustomPin customPin)
+        private bool ContainsMapPins(CustomPin customPin)
         {
             // Casts every pin to CustomPin, so a plain Pin added to the map would throw here.
             var containedMapPin = mapView.Pins.FirstOrDefault(p => ((CustomPin)p).Identifier == customPin.Identifier);
