@@ -6,7 +6,7 @@ namespace Ellalia.Mobile.AppXF.Services
     /// </summary>
     public static class BaseRoutes
     {
-        public const string AnonyomusBaseRoute = "X-Ellalia-Api: anonymous";
+        public const string AnonymousBaseRoute = "X-Ellalia-Api: anonymous";
         public const string AuthLoginBaseRoute = "X-Ellalia-Api: signin";
         public const string BRewardsBaseRoute = "X-Ellalia-Api: brewards";
         public const string MarketplaceBaseRoute = "X-Ellalia-Api: marketplace";

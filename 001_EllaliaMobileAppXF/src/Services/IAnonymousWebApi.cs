@@ -7,7 +7,7 @@ namespace Ellalia.Mobile.AppXF.Services
     /// <summary>
     /// Refit applies this header to every request in this interface.
     /// </summary>
-    [Headers(BaseRoutes.AnonyomusBaseRoute)]
+    [Headers(BaseRoutes.AnonymousBaseRoute)]
     public interface IAnonymousWebApi
     {
         [Get("/GetMinimumVersion")]

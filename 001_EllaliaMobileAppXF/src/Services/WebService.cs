@@ -544,7 +544,7 @@ namespace Ellalia.Mobile.AppXF.Services
 
 		public async Task<ApiResponseMessage<string>> GetMinimumVersion(string deviceOsString)
 		{
-            var versionListResponse = await GetResponseAsync<List<AppVersion>>(AnonymouseWebApi.GetMinimumVersion());
+            var versionListResponse = await GetResponseAsync<List<AppVersion>>(AnonymousWebApi.GetMinimumVersion());
             var apiResponse = new ApiResponseMessage<string>
             {
                 ErrorMessage = versionListResponse.ErrorMessage,
@@ -726,7 +726,7 @@ namespace Ellalia.Mobile.AppXF.Services
         IWebApi WebApi => GetWebApi();
         IBRewardsApi BRewardsApi => GetbRewardsApi();
         IMarketplaceApi MarketplaceApi => GetMarketplaceApi();
-        public IAnonymousWebApi AnonymouseWebApi => GetAnonymousWebApi();
+        public IAnonymousWebApi AnonymousWebApi => GetAnonymousWebApi();
 
 
         string AuthToken
