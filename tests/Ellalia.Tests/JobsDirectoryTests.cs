@@ -39,7 +39,8 @@ namespace Ellalia.Tests
             TestPhone.Tap(directory.Page, "search");
             var top = TestPhone.WaitForTop<DirectoryListingListActivity>();
             var list = TestPhone.ViewModelOf<DirectoryListingListViewModel>(top);
-            TestPhone.WaitFor(() => !list.LoadedListings);
+            // The message is set just after LoadedListings clears.
+            TestPhone.WaitFor(() => !list.LoadedListings && list.EmptyResultMessage != null);
             return (TestPhone.PageOf(top), list);
         }
 
@@ -290,7 +291,7 @@ namespace Ellalia.Tests
             TestPhone.WaitFor(() => dashboard.SideMenuList != null);
             TestPhone.OnMain(() => dashboard.SelectedSideMenu = dashboard.SideMenuList.First(m => m.Code == CodeEnum.showFavourites));
             var list = TestPhone.ViewModelOf<DirectoryListingListViewModel>(TestPhone.WaitForTop<DirectoryListingListActivity>());
-            TestPhone.WaitFor(() => !list.LoadedListings);
+            TestPhone.WaitFor(() => !list.LoadedListings && list.EmptyResultMessage != null);
 
             Assert.Equal(AppResource.Common_Favourites.ToUpper(), list.HeaderTitle);
             Assert.Equal(new[] { "Ponsonby Cafe" }, Names(list));
@@ -316,7 +317,7 @@ namespace Ellalia.Tests
                     var directory = OpenDirectory("basic@ellalia.test", "Tui123!");
                     TestPhone.Tap(directory.Page, "favourites");
                     var list = TestPhone.ViewModelOf<DirectoryListingListViewModel>(TestPhone.WaitForTop<DirectoryListingListActivity>());
-                    TestPhone.WaitFor(() => !list.LoadedListings);
+                    TestPhone.WaitFor(() => !list.LoadedListings && list.EmptyResultMessage != null);
                     Assert.Equal(AppResource.DirectoryListing_EmptyFavourites, list.EmptyResultMessage);
                 }
             }

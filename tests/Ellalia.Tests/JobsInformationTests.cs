@@ -166,7 +166,7 @@ namespace Ellalia.Tests
             dashboard = TestPhone.SignIn("th@ellalia.test", "Siam123!");
             TestPhone.PickSideMenu(dashboard, m => m.Code == CodeEnum.showOffices);
             var offices = TestPhone.ViewModelOf<OfficesListViewModel>(TestPhone.WaitForTop<OfficesListActivity>());
-            TestPhone.WaitFor(() => !offices.LoadedOffices);
+            TestPhone.WaitFor(() => !offices.LoadedOffices && offices.EmptyResultMessage != null);
             Assert.Empty(offices.OfficeList);
             Assert.Equal(AppResource.OfficeList_NoOfficesFound.ToUpper(), offices.EmptyResultMessage);
         }
