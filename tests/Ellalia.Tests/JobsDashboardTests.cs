@@ -66,7 +66,8 @@ namespace Ellalia.Tests
             TestPhone.Tap(page, "showAccount");
 
             var account = TestPhone.ViewModelOf<AccountDetailViewModel>(TestPhone.WaitForTop<AccountDetailActivity>());
-            TestPhone.WaitFor(() => account.CreditLimit != null);
+            // Points are set last, after the credit limit.
+            TestPhone.WaitFor(() => account.Points != 0);
             Assert.Equal("KIWI TRADERS LTD", account.AccountName);
             Assert.Equal("Anna Smith", account.Username);
             Assert.Equal("1000 0164 0001", account.AccountNumber);

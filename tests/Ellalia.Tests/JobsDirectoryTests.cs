@@ -25,7 +25,10 @@ namespace Ellalia.Tests
         // Signs in and taps the dashboard's Directory tile.
         private static (Page Page, DirectoryMainCategoryListViewModel Vm) OpenDirectory(string user = "nz@ellalia.test", string password = "Kiwi123!")
         {
-            TestPhone.Tap(TestPhone.PageOf(TestPhone.SignIn(user, password)), "directory");
+            var dashboard = TestPhone.SignIn(user, password);
+            // The dashboard waits only briefly for its first category download before opening the directory.
+            TestPhone.WaitFor(() => MvvmCross.Mvx.IoCProvider.Resolve<Ellalia.Mobile.AppXF.Services.ICategoryService>().GetCategoriesDB(0).Count > 0);
+            TestPhone.Tap(TestPhone.PageOf(dashboard), "directory");
             var top = TestPhone.WaitForTop<DirectoryMainCategoryListActivity>();
             return (TestPhone.PageOf(top), TestPhone.ViewModelOf<DirectoryMainCategoryListViewModel>(top));
         }
@@ -100,7 +103,7 @@ namespace Ellalia.Tests
             var directory = OpenDirectory();
             TestPhone.OnMain(() => directory.Vm.WhatSearch = "bistro");
             TestPhone.OnMain(() => directory.Vm.LocationSearchText = "Wel");
-            TestPhone.WaitFor(() => directory.Vm.LocationsSuggestionList.Any(s => s.DisplayName == "Wellington"));
+            TestPhone.WaitFor(() => TestPhone.OnMain(() => directory.Vm.LocationsSuggestionList.Any(s => s.DisplayName == "Wellington")));
             Assert.True(directory.Vm.RefreshSearch);
 
             // The user taps "Wellington" in the suggestions under the where field.
@@ -164,7 +167,7 @@ namespace Ellalia.Tests
             TestPhone.Tap(results.Page, "showMap");
             var page = TestPhone.PageOf(TestPhone.WaitForTop<DirectoriesMapActivity>());
             var map = TestPhone.Find<FormsMap>(page, m => true);
-            TestPhone.WaitFor(() => map.Pins.Count == 4);
+            TestPhone.WaitFor(() => map.Pins.Count == 4 && map.VisibleRegion != null);
 
             Assert.Equal(1000, map.VisibleRegion.Radius.Kilometers);
             Assert.Equal(-36.847, map.VisibleRegion.Center.Latitude);
@@ -187,7 +190,7 @@ namespace Ellalia.Tests
             var cafe = TestPhone.Server.State.Seed.Listings.First(l => l.Name == "Ponsonby Cafe");
             cafe.OtherPhone = "09 777 7777";
             TestPhone.OnMain(() => nearMe.SearchText = "cafe");
-            TestPhone.WaitFor(() => map.Pins.Any(p => p.Label == "Ponsonby Cafe"));
+            TestPhone.WaitFor(() => TestPhone.OnMain(() => map.Pins.Any(p => p.Label == "Ponsonby Cafe")));
             TestPhone.OnMain(() => map.Pins.First(p => p.Label == "Ponsonby Cafe").SendMarkerClick());
             Assert.True(nearMe.ShowInfoScreen);
             Assert.Equal("Coffee and brunch.", nearMe.Description);

@@ -189,7 +189,7 @@ namespace Ellalia.Tests
             Assert.True(confirm.CenterMenuEnabled);
             Assert.Equal((customerBalance - 15, merchantBalance + 15), (customer.Balance, merchant.Balance));
             Assert.Contains(Server.AddressBook, a => a.Owner == customer.AccountNumber && a.AccountOrCardNumber == merchant.AccountNumber && a.AddressBookTypeId == 1);
-            Assert.Equal("", TestPhone.ViewModelOf<PayManualEntryViewModel>(Application.ActivityStack.OfType<PayManualEntryActivity>().Last()).AccountNumber);
+            TestPhone.WaitFor(() => TestPhone.ViewModelOf<PayManualEntryViewModel>(Application.ActivityStack.OfType<PayManualEntryActivity>().Last()).AccountNumber == "");
         }
 
         [Fact]
@@ -260,8 +260,8 @@ namespace Ellalia.Tests
             Type(entry, "100002610001", "Someone Else", "5");
             TestPhone.Tap(TestPhone.PageOf(top), "next");
             var confirm = TestPhone.ViewModelOf<PaymentConfirmViewModel>(TestPhone.WaitForTop<PaymentConfirmActivity>());
-            TestPhone.WaitFor(() => confirm.PleaseConfirmText == AppResource.UnableToCompleteTransaction);
-            Assert.Equal(AppResource.PleaseContactYourNationalHeadOffice, confirm.ErrorMessage);
+            TestPhone.WaitFor(() => confirm.ErrorMessage == AppResource.PleaseContactYourNationalHeadOffice);
+            Assert.Equal(AppResource.UnableToCompleteTransaction, confirm.PleaseConfirmText);
             Assert.False(confirm.ShowAcceptCheckBox);
             BackToDashboard();
 
@@ -274,8 +274,8 @@ namespace Ellalia.Tests
             lock (Server.Gate)
                 Server.Seed.Externals.Add(new External { ExternalId = "BQ0", Merchant = "100002610001", Amount = 0 });
             confirm = Scan(OpenScanner(dashboard), "qrp|1|BQ0|x|x|x|Harbour Cafe");
-            TestPhone.WaitFor(() => confirm.HeaderTitle == AppResource.PayConfirm_BannerTradeOnly);
-            Assert.Equal(AppResource.PayConfirm_TradeOnlyMessage.ToUpper(), confirm.PleaseConfirmText);
+            TestPhone.WaitFor(() => confirm.PleaseConfirmText == AppResource.PayConfirm_TradeOnlyMessage.ToUpper());
+            Assert.Equal(AppResource.PayConfirm_BannerTradeOnly, confirm.HeaderTitle);
             BackToDashboard();
             confirm = PayManually(dashboard, "100001640001", "Kiwi Traders Ltd", "900").Confirm;
             Assert.Equal(AppResource.PaymentCompleted_Failed, confirm.PleaseConfirmText);

@@ -95,8 +95,9 @@ namespace Ellalia.Tests
             // A signature the server refuses is alerted and leaves the screen locked.
             Refusing(() =>
             {
+                var alerts = UserDialogs.Shown.Count;
                 TestPhone.Tap(page, "continue");
-                TestPhone.WaitFor(() => UserDialogs.Shown.LastOrDefault()?.Message == AppResource.Error_Other);
+                TestPhone.WaitFor(() => UserDialogs.Shown.Skip(alerts).Any(d => d.Message == AppResource.Error_Other));
                 Assert.True(rewards.EarnRedeemActivityButtonsPadlocked);
             });
             TestPhone.Tap(page, "continue");
@@ -132,8 +133,9 @@ namespace Ellalia.Tests
             // A referral the server refuses is alerted and shows no success.
             Refusing(() =>
             {
+                var alerts = UserDialogs.Shown.Count;
                 TestPhone.Tap(page, "submit");
-                TestPhone.WaitFor(() => UserDialogs.Shown.LastOrDefault()?.Message == AppResource.Error_Other);
+                TestPhone.WaitFor(() => UserDialogs.Shown.Skip(alerts).Any(d => d.Message == AppResource.Error_Other));
                 Assert.False(form.ShowSuccessView);
             });
             TestPhone.Tap(page, "submit");
@@ -181,7 +183,7 @@ namespace Ellalia.Tests
             TapRewards(TestPhone.SignIn("au@ellalia.test", "Roo123!"));
             var top = TestPhone.WaitForTop<BRewardsActivity>();
             var rewards = TestPhone.ViewModelOf<BRewardsViewModel>(top);
-            TestPhone.WaitFor(() => rewards.ShowRedeemLockedText);
+            TestPhone.WaitFor(() => TestPhone.OnMain(() => rewards.ShowRedeemLockedText));
             Assert.True(rewards.EarnUnlockedAndRedeemButtonPadlocked);
             Assert.False(TestPhone.CanTap(TestPhone.PageOf(top), "redeemIcon"));
             var opened = Browser.OpenedUrls.Count;

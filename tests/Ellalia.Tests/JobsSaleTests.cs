@@ -48,7 +48,8 @@ namespace Ellalia.Tests
 
             TestPhone.OnMain(() => sale.Amount = "25");
             TestPhone.Tap(page, "update");
-            TestPhone.WaitFor(() => sale.IsQrCodeAvailable);
+            // The QR code is published on the main thread just after IsQrCodeAvailable turns on.
+            TestPhone.WaitFor(() => TestPhone.OnMain(() => sale.IsQrCodeAvailable));
             var id = int.Parse(sale.QrCode.Split('|')[2]);
             Assert.Equal($"BCQR|bc1.0|{id}|NZD|25|100001640001|KIWI TRADERS LTD", sale.QrCode);
             Assert.False(sale.ShowManualEntryNavigation);
@@ -60,7 +61,7 @@ namespace Ellalia.Tests
             Assert.Equal(AppResource.Sell_AmountBeingPaid.ToUpper(), sale.AccountNameTitle);
 
             CustomerPosts("au@ellalia.test", "Process", id);
-            TestPhone.WaitFor(() => sale.IsPaymentCompleted);
+            TestPhone.WaitFor(() => sale.IsPaymentCompleted && sale.StatusText.StartsWith("AUTH: "));
             var auth = Server.Transactions.First(t => t.Id == id).AuthNumber;
             Assert.Equal($"AUTH: {auth}", sale.StatusText);
             Assert.True(sale.ShowTick);
@@ -114,7 +115,7 @@ namespace Ellalia.Tests
             TestPhone.OnMain(() => confirm.Accepted = true);
             TestPhone.Tap(TestPhone.PageOf(top), "pay");
 
-            TestPhone.WaitFor(() => confirm.ShowCompletedTick);
+            TestPhone.WaitFor(() => TestPhone.OnMain(() => confirm.ShowCompletedTick));
             var sale = Server.Transactions.Last(t => t.Merchant == merchant);
             Assert.Equal(sale.AuthNumber.ToString(), confirm.AuthorizationCode);
             Assert.Equal(AppResource.Common_Congratulations.ToUpper(), confirm.PleaseConfirmText);
@@ -148,7 +149,7 @@ namespace Ellalia.Tests
 
             TestPhone.OnMain(() => sale.Amount = "5");
             TestPhone.Tap(page, "update");
-            TestPhone.WaitFor(() => sale.IsQrCodeAvailable);
+            TestPhone.WaitFor(() => TestPhone.OnMain(() => sale.IsQrCodeAvailable));
             TestPhone.Tap(page, "manualSale"); // blocked while the QR code shows
             Assert.IsType<ProcessSaleActivityActivity>(Android.App.Application.TopActivity);
             TestPhone.Tap(page, "cancel");
@@ -159,7 +160,7 @@ namespace Ellalia.Tests
             // A transaction the server no longer knows stops the polling with the alert.
             TestPhone.OnMain(() => sale.Amount = "5");
             TestPhone.Tap(page, "update");
-            TestPhone.WaitFor(() => sale.IsQrCodeAvailable);
+            TestPhone.WaitFor(() => TestPhone.OnMain(() => sale.IsQrCodeAvailable));
             var id = int.Parse(sale.QrCode.Split('|')[2]);
             var shown = Acr.UserDialogs.UserDialogs.Shown.Count;
             lock (Server.Gate)
@@ -211,7 +212,7 @@ namespace Ellalia.Tests
             var balance = TestPhone.Member("basic@ellalia.test").Balance;
             TestPhone.OnMain(() => confirm.Accepted = true);
             TestPhone.Tap(TestPhone.PageOf(confirmTop), "pay");
-            TestPhone.WaitFor(() => confirm.PleaseConfirmText == AppResource.PaymentCompleted_Failed);
+            TestPhone.WaitFor(() => TestPhone.OnMain(() => confirm.PleaseConfirmText == AppResource.PaymentCompleted_Failed));
             Assert.Equal(AppResource.PleaseContactYourNationalHeadOffice, confirm.ErrorMessage);
             Assert.False(confirm.CenterMenuEnabled);
             Assert.Equal(balance, TestPhone.Member("basic@ellalia.test").Balance);

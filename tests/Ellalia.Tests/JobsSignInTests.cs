@@ -40,7 +40,8 @@ namespace Ellalia.Tests
             var dashboard = TestPhone.SignIn();
 
             Assert.Equal("Kiwi Traders Ltd", TestPhone.ViewModelOf<DashboardViewModel>(dashboard).AccountDetails.AccountName);
-            Assert.DoesNotContain(Application.ActivityStack, a => a is LoginActivity);
+            // The login screen is closed just after the dashboard opens.
+            TestPhone.WaitFor(() => !Application.ActivityStack.Any(a => a is LoginActivity));
             Assert.True(ServerKnows(AppToken));
         }
 
@@ -87,6 +88,7 @@ namespace Ellalia.Tests
             {
                 TestPhone.Start();
                 var login = StartAtLogin(out var page);
+                TestPhone.WaitFor(() => login.ErrorMessageLine1 != null);
 
                 Assert.True(login.ShowUpdateAppLabel);
                 Assert.Equal(AppResource.Error_VersionNotSupported_Title, login.ErrorMessageLine1);
@@ -134,6 +136,7 @@ namespace Ellalia.Tests
             TestPhone.Tap(TestPhone.PageOf(dashboard), "rewards");
 
             var login = StartAtLogin(out _);
+            TestPhone.WaitFor(() => login.ErrorMessageLine1 != null);
             Assert.Equal(AppResource.YourLoginTimedOut, login.ErrorMessageLine1);
             Assert.Null(AppToken);
             // The rewards screen's later calls also get a 401; it ends with its own error.

@@ -79,7 +79,7 @@ namespace Ellalia.Tests
 
             // On the map, a voucher pin's window opens that merchant's voucher details.
             var map = TestPhone.Find<Xamarin.Forms.Maps.Map>(TestPhone.PageOf(TestPhone.WaitForTop<DirectoriesMapActivity>()), _ => true);
-            TestPhone.WaitFor(() => map.Pins.Any(p => p.Label == "Wellington Bistro"));
+            TestPhone.WaitFor(() => map.VisibleRegion != null && map.Pins.Any(p => p.Label == "Wellington Bistro"));
             TestPhone.OnMain(() => map.Pins.First(p => p.Label == "Wellington Bistro").SendInfoWindowClick());
             var details = TestPhone.ViewModelOf<VoucherDetailsViewModel>(TestPhone.WaitForTop<VoucherDetailsActivity>());
             Assert.Equal("Wellington Bistro", details.CurrentMerchantCredit.MerchantName);
@@ -175,7 +175,7 @@ namespace Ellalia.Tests
             TestPhone.OnMain(() => details.RedeemAmount = "5000");
             TestPhone.Tap(page, "redeemNow");
             TestPhone.Tap(page, "confirmRedeem");
-            TestPhone.WaitFor(() => details.ShowRedemptionFailedView);
+            TestPhone.WaitFor(() => TestPhone.OnMain(() => details.ShowRedemptionFailedView));
             Assert.False(details.ShowRedemptionSuccessView);
             // The refusal is the popup's title, formatted, and shown only there.
             Assert.Equal(details.RedemptionFailedDescription, details.PopupTitleHeader);
