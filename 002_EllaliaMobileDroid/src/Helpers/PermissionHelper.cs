@@ -26,8 +26,8 @@ namespace Ellalia.Mobile.Droid.Helpers
 
         public static Activity Activity => Mvx.IoCProvider.Resolve<IMvxAndroidCurrentTopActivity>().Activity;
         /// <summary>
-        /// Before Android M, permissions are granted at install, so this starts as true there. A
-        /// true value is checked again against each request's own permissions.
+        /// Before Android M, permissions are granted at install, so this starts as true there. Each
+        /// request with permissions stores the check of its own; an empty list reads it unchanged.
         /// </summary>
         private static bool permissionGranted { get; set; } = Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.M;
         public static int PermissionRequestId { get; set; } = 0;
@@ -59,28 +59,20 @@ namespace Ellalia.Mobile.Droid.Helpers
                 return permissionGranted;
             }
 
-            if (!permissionGranted || !CheckAllPermissions())
-            {
-                permissionGranted = CheckAllPermissions();
+            permissionGranted = CheckAllPermissions();
 
-                if (permissionGranted)
-                {
-                    RequestActions[PermissionRequestId].Item1?.Invoke();
-                    return permissionGranted;
-                }
-
-                CheckIfShouldShowRationale();
-
-                // The result arrives asynchronously in the activity's OnRequestPermissionsResult,
-                // keyed by the request id.
-                ActivityCompat.RequestPermissions(Activity, permissionsList.ToArray(), PermissionRequestId);
-                return permissionGranted;
-            }
-            else
+            if (permissionGranted)
             {
                 RequestActions[PermissionRequestId].Item1?.Invoke();
                 return permissionGranted;
             }
+
+            CheckIfShouldShowRationale();
+
+            // The result arrives asynchronously in the activity's OnRequestPermissionsResult,
+            // keyed by the request id.
+            ActivityCompat.RequestPermissions(Activity, permissionsList.ToArray(), PermissionRequestId);
+            return permissionGranted;
         }
 
         static bool CheckAllPermissions()
