@@ -43,15 +43,17 @@ namespace Ellalia.Tests
             TestPhone.Tap(page, "rewards");
         }
 
-        // The NZ member's bRewards switched off on the server while the action runs: the server
-        // refuses the agreement and referrals.
-        private static void Refusing(System.Action action)
+        // Taps the button with the NZ member's bRewards switched off on the server, which then
+        // refuses the agreement and referrals, and waits for the alert of the refusal.
+        private static void TapRefused(Page page, string code)
         {
             var member = TestPhone.Member("nz@ellalia.test");
             member.BPointsEnabled = false;
             try
             {
-                action();
+                var alerts = UserDialogs.Shown.Count;
+                TestPhone.Tap(page, code);
+                TestPhone.WaitFor(() => UserDialogs.Shown.Skip(alerts).Any(d => d.Message == AppResource.Error_Other));
             }
             finally
             {
@@ -93,13 +95,8 @@ namespace Ellalia.Tests
 
             TestPhone.OnMain(() => rewards.IsTermsAndAgreementsChecked = true);
             // A signature the server refuses is alerted and leaves the screen locked.
-            Refusing(() =>
-            {
-                var alerts = UserDialogs.Shown.Count;
-                TestPhone.Tap(page, "continue");
-                TestPhone.WaitFor(() => UserDialogs.Shown.Skip(alerts).Any(d => d.Message == AppResource.Error_Other));
-                Assert.True(rewards.EarnRedeemActivityButtonsPadlocked);
-            });
+            TapRefused(page, "continue");
+            Assert.True(rewards.EarnRedeemActivityButtonsPadlocked);
             TestPhone.Tap(page, "continue");
             TestPhone.WaitFor(() => TestPhone.CanTap(page, "earnIcon") && TestPhone.CanTap(page, "redeemIcon") && TestPhone.CanTap(page, "activitiesIcon"));
             Assert.True(rewards.EarnAndRedeemActivityButtonsUnlocked);
@@ -131,13 +128,8 @@ namespace Ellalia.Tests
             TestPhone.OnMain(() => TestPhone.Find<CollectionView>(Dialog.Current, _ => true).SelectedItem = "Retail");
             TestPhone.WaitFor(() => form.TheirIndustry == "Retail");
             // A referral the server refuses is alerted and shows no success.
-            Refusing(() =>
-            {
-                var alerts = UserDialogs.Shown.Count;
-                TestPhone.Tap(page, "submit");
-                TestPhone.WaitFor(() => UserDialogs.Shown.Skip(alerts).Any(d => d.Message == AppResource.Error_Other));
-                Assert.False(form.ShowSuccessView);
-            });
+            TapRefused(page, "submit");
+            Assert.False(form.ShowSuccessView);
             TestPhone.Tap(page, "submit");
 
             TestPhone.WaitFor(() => form.ShowSuccessView);
